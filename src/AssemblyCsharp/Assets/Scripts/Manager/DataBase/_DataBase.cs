@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public abstract class DataBase<T> : SingletonBase<T> where T : SingletonBase<T>
+{
+    public bool refresh = false;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SpriteItemPooler : ItemPooler<UISprite>
+{
+	protected override void OnAwake ()
+	{
+		base.OnAwake ();
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TerminalWindow : MainWindowBase
+{
+	public override void Open ()
+	{
+		base.Open ();
+	}
+	
+	protected override void Update ()
+	{
+		base.Update ();
+	}
+}

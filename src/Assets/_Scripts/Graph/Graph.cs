@@ -1,0 +1,105 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class Graph : CachedComponentBase
+{
+	[SerializeField] Mesh _baseMesh;
+	[SerializeField] List<float> _yList;
+
+	public bool isRedraw = true;
+	public float lineWidth = 0.1f;
+	public float xStep = 1f;
+	public float yStep = 1f;
+
+	Vector3 _currentPos;
+	Vector3 _prevPosition;
+
+	[SerializeField] Color _color = Color.white;
+	Material _material;
+
+	void Awake()
+	{
+		if (_material == null)
+		{
+			_material = new Material(Shader.Find("Custom/TransparentSingleColorShader"));
+			_material.color = _color;
+		}
+	}
+
+	void Update()
+	{
+		if (isRedraw)
+		{
+			Redraw();
+		}
+	}
+
+	public void Redraw()
+	{
+		isRedraw = false;
+
+		_currentPos = Vector3.zero;
+		_prevPosition = Vector3.zero;
+		RemoveAllPoints();
+		for (int ix = 0; ix < _yList.Count; ++ix)
+		{
+			_DrawPoint(ix, _yList[ix]);
+		}
+	}
+
+	public void ClearData()
+	{
+		_yList.Clear();
+	}
+
+	public void RemoveAllPoints()
+	{
+		for (int ix = 0, length = CachedTransform.childCount; ix < length; ++ix)
+		{
+			DestroyImmediate(CachedTransform.GetChild(ix).gameObject);
+		}
+	}
+
+	public void RemoveDataAndPoint(int x)
+	{
+		_yList.RemoveAt(x);
+		DestroyImmediate(CachedTransform.GetChild(x).gameObject);
+	}
+
+	public void AddDataAndPoint(float y)
+	{
+		_yList.Add(y);
+		_DrawPoint(_yList.Count - 1, _yList[_yList.Count - 1]);
+	}
+
+	public void AddData(float y)
+	{
+		_yList.Add(y);
+	}
+
+	private void _DrawPoint(int idx, float y)
+	{
+		Vector3 prev = _prevPosition;
+		Vector3 current = _currentPos + new Vector3(xStep, 0f, y * yStep);
+
+		GameObject go = new GameObject(idx.ToString());
+		go.layer = CachedGameObject.layer;
+
+		MeshFilter mesh = go.AddComponent<MeshFilter>();
+		mesh.mesh = _baseMesh;
+
+		MeshRenderer meshRenderer = go.AddComponent<MeshRenderer>();
+		meshRenderer.sharedMaterial = _material;
+
+		go.transform.parent = CachedTransform;
+		go.transform.localPosition = (prev + current) * 0.5f;
+		go.transform.localScale = new Vector3(Vector3.Distance(prev, current), 0f, lineWidth);
+
+		Vector3 arrow = current - prev;
+		float rotationAmount = Mathf.Atan2(arrow.z, arrow.x) * Mathf.Rad2Deg;
+		go.transform.localRotation = Quaternion.Euler(0f, -rotationAmount, 0f);
+
+		_currentPos += Vector3.right * xStep;
+		_prevPosition = current;
+	}
+}

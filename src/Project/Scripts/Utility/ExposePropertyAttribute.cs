@@ -1,0 +1,5 @@
+using System;
+using UnityEngine;
+
+[AttributeUsage(AttributeTargets.Property)]
+public class ExposePropertyAttribute : Attribute { }
