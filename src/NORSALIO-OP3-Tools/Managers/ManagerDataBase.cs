@@ -240,9 +240,10 @@ public class ManagerDataBase : DataBase<ManagerDataBase>
 				if (childNode.NodeType != XmlNodeType.Element)
 					continue;
 
-				if (childNode.Name != xmlCaution)
+				if (childNode.Name != xmlCaution && childNode.Name != xmlCaution2)
 					continue;
 
+				cautionIndex = childNode.Name == xmlCaution2 ? 1 : 0;
 				device.restoration.cautions[cautionIndex].title = childNode.Attributes[xmlTitle].Value;
 				device.restoration.cautions[cautionIndex].notice = childNode.Attributes[xmlNotice].Value;
 

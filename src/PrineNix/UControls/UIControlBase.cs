@@ -89,6 +89,10 @@ public abstract class UIControlBase : CachedComponentBase
         {
             return enabled;
         }
+        set
+        {
+            enabled = value;
+        }
     }
 
     public virtual bool IsOpened

@@ -54,13 +54,13 @@ public abstract class BluetoothBase
         if (bleLabel != null)
         {
             bleLabel.GetComponent<ColorController>().SetColorKey(this.IsSupportedBLE ? "green" : "red");
-            bleLabel.GetComponent<UIChangableLocalize>().ResetKey();
+            bleLabel.GetComponent<UIChangableLocalize>().ResetChangableKey();
             bleLabel.text = this.IsSupportedBLE ? "Supported BT-410." : "Not Supported BT-410.";
         }
         if (classicLabel != null)
         {
             classicLabel.GetComponent<ColorController>().SetColorKey(this.IsSupportedClassic ? "green" : "red");
-            classicLabel.GetComponent<UIChangableLocalize>().ResetKey();
+            classicLabel.GetComponent<UIChangableLocalize>().ResetChangableKey();
             classicLabel.text = this.IsSupportedClassic ? "Supported BT-210 & BT-110." : "Not Supported BT-210 & BT-110.";
         }
     }
@@ -1052,7 +1052,7 @@ public abstract class BluetoothBase
 	public virtual void SetBaudrate(int baudrate) { Dynamixel.SetBaudrate(baudrate); }
 	public virtual int GetBaudrate() { return 57600; }
 	public abstract void ChangeBaudrate(int baudrate);
-	public abstract IEnumerator ReopenMagicString(bool magicString);
+	public abstract IEnumerator ReopenMagicString(bool magicString = true);
 
 	public void SetWriteTimeout(int milliseconds)
 	{

@@ -223,7 +223,7 @@ public class ControlTableWindow : SubWindowBase
 			for (int i = 0; i < selectedDevice.controlItemDescriptionList.Count; i++)
 			{
 				DeviceDescriptionData.ControlItemCategory controlItem = selectedDevice.controlItemDescriptionList[i];
-				if (all && controlItem.Broadcastable == Broadcastable.DisAllowed) continue;
+				if (all && controlItem.Broadcastable == BroadCastType.DisAllowed) continue;
 				DataListItem dli1 = new DataListItem((int)E.Size);
 				dli1.attributes[(int)E.Id] = controlItem.Address;
 				dli1.attributes[(int)E.Name] = controlItem.Name;
@@ -1470,4 +1470,7 @@ public class ControlTableWindow : SubWindowBase
 			this.cancelButton.KeyLastFocus();
 		}
 	}
+
+	/// <summary> Column indices of the lists' items (baudrate list: Id, Baudrate, Value; device list: Id, Name, Value; control item list: Id(address), Name, Value, Memory, RW, Ui, Object) </summary>
+	public enum E { Id, Name, Value, Memory, RW, Ui, Object, Baudrate, Length, Size = Length }
 }

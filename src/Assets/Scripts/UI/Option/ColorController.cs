@@ -85,4 +85,10 @@ public class ColorController : MonoBehaviour
   {
     _prevColorKey = string.Empty;
   }
+
+  /// <summary> skin color indices of ColorLibrary.FindKey </summary>
+  public static class State
+  {
+    public const int Disabled = 0, Enabled = 1, MouseOvered = 2, Pressed = 3, Highlight2 = 4, Highlight3 = 5;
+  }
 }

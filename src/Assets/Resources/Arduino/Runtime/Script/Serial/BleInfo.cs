@@ -1,0 +1,19 @@
+// A Bluetooth LE peripheral found by a scan; ToString gives the port list's "name\naddress" row.
+public class BleInfo
+{
+    public string uuid;
+    public string name;
+    public string address;
+
+    public BleInfo(string uuid, string name, string address)
+    {
+        this.uuid = uuid;
+        this.name = name;
+        this.address = address;
+    }
+
+    public override string ToString()
+    {
+        return string.Format("{0}\n{1}", name, address);
+    }
+}

@@ -1,0 +1,9 @@
+public enum SortOrder
+{
+	AscendingString,
+	DesendingString,
+	AscendingInt,
+	DesendingInt,
+	AscendingFloat,
+	DesendingFloat,
+}

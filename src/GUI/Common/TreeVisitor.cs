@@ -1,0 +1,1 @@
+public delegate void TreeVisitor<T>(NTree<T> node, int depth);
