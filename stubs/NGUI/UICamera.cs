@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class UICamera : CachedComponentBase
 {
-	public enum ClickNotification { None, Always, BasedOnDelta }
+	public enum ClickNotification { None, Always }
 
 	public class MouseOrTouch
 	{
@@ -22,7 +22,6 @@ public class UICamera : CachedComponentBase
 	};
 	private static readonly MouseOrTouch _mouse = new MouseOrTouch();
 	private static GameObject _selected;
-	private static int _lastFrame = -1;
 
 	public static UICamera current;
 	public static Camera currentCamera;
@@ -68,10 +67,8 @@ public class UICamera : CachedComponentBase
 
 	protected void Update()
 	{
-		if (_lastFrame == Time.frameCount) return;
-		_lastFrame = Time.frameCount;
 		UseCamera();
-		if (_selected == null) return;
+		if (current != this || _selected == null) return;
 		currentTouch = _mouse;
 		string input = Input.inputString;
 		if (!string.IsNullOrEmpty(input)) Notify(_selected, "OnInput", input);

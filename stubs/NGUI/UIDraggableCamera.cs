@@ -1,12 +1,10 @@
-// Stand-in for NGUI's UIDraggableCamera: a camera moved by scrolling.
+// Stand-in for NGUI's UIDraggableCamera: a camera moved up and down by scrolling.
 using UnityEngine;
 
 public class UIDraggableCamera : MonoBehaviour
 {
-	public Vector2 scale = new Vector2(0f, 1f);
-
 	public void Scroll(float delta)
 	{
-		if (enabled && NGUITools.GetActive(gameObject)) transform.localPosition -= (Vector3)(scale * delta);
+		if (enabled && NGUITools.GetActive(gameObject)) transform.localPosition -= new Vector3(0f, delta, 0f);
 	}
 }

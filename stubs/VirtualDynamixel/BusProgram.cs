@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 
-public static class Program
+public static class BusProgram
 {
 	public static readonly string[] DefaultDevices = { "OpenCM9.04:200:57600:2", "XL430-W250:1:57600:2", "AX-12A:2:1000000:1" };
 
