@@ -20,7 +20,7 @@ public static class ManagerScene
 		"Window.okButton", "Window.cancelButton", "UITabButton2.targetWindow", "UITabButton2.tabGroup", "UIItemBase.itemsRootControl",
 		"ScreenResolution.blockWindow", "UITextEditor.resizableGroup" };
 	static readonly Dictionary<string, int> _counts = new Dictionary<string, int> { { "baudrateButtons", 9 }, { "toggleButtonList", 8 } };
-	static readonly Dictionary<string, string> _texts = new Dictionary<string, string> {
+	internal static readonly Dictionary<string, string> _texts = new Dictionary<string, string> {
 		{ "okButton", "OK" }, { "cancelButton", "Cancel" }, { "firmwareInfoButton1", "Firmware Information" }, { "firmwareInfoButton2", "Firmware Information" },
 		{ "firmwareInfoButton3", "Firmware Information" }, { "managementButton", "Update & Test" }, { "recoveryButton", "Firmware Recovery" },
 		{ "selfChecklistButton", "Self Checklist" }, { "calibrationButton", "Calibration" }, { "educationKitButton", "Education Kit" },
@@ -30,18 +30,13 @@ public static class ManagerScene
 		{ "autoSearch", "Auto Search" }, { "basicOption", "Basic" }, { "advancedOption", "Advanced" }, { "customOption", "Custom" }, { "saveButton", "Save" } };
 
 	static List<Component> _made;
-	static HashSet<Component> _done;
+	internal static HashSet<Component> _done;
 	static Transform _prefabs;
 
 	public static GameObject Build()
 	{
-		_made = new List<Component>();
-		_done = new HashSet<Component>();
-		GameObject go = new GameObject("ManagerMain");
-		go.SetActive(false);
+		GameObject go = Begin("ManagerMain");
 		Transform root = go.transform;
-		_prefabs = New(root, "prefabs");
-		_prefabs.gameObject.SetActive(false);
 
 		// The managers wake first (as the project's script execution order has it), ManagerMain last.
 		UIRoot uiRoot = On<UIRoot>(root);
@@ -76,7 +71,8 @@ public static class ManagerScene
 		main.promptWindow = Buttons(Add<UIPromptWindow>(root, "promptWindow"), true, true);
 		main.fileWindow = Buttons(Add<UIFileWindow>(root, "fileWindow"), true, true);
 		main.contextMenuWindow = Add<UIContextMenuWindow>(root, "contextMenuWindow");
-		main.logger = Add<UILogger3>(root, "logger");
+		// messages: a toast (no logger: ManagerMain's long notices, which a logger drops, must show)
+		Add<UIToastWindow>(root, "toastWindow");
 
 		// ManagerMain's windows: the top frame, the main tab (Home, Manager, Terminal) and its windows
 		main.topWindow = Add<TopFrameWindow>(root, "topWindow");
@@ -85,7 +81,7 @@ public static class ManagerScene
 		Set(main.homeWindow, "_isOpened", true);
 		main.managingWindow = Add<ManagingWindow>(root, "managingWindow");
 		main.terminalWindow = Add<TerminalWindow>(root, "terminalWindow");
-		main.mainTab = Add<UITabButtonGroup>(root, "mainTab");
+		main.mainTab = Add<UITabButtonGroup>(main.topWindow, "mainTab"); // the tabs are in the top frame
 		main.mainTab.defaultTabIndex = 0;
 		Tabs(main.mainTab, main.mainTab.transform, new[] { "tabList0", "tabList1", "tabList2" }, new[] { "Home", "Manager", "Terminal" },
 			main.homeWindow, main.managingWindow, main.terminalWindow);
@@ -98,6 +94,7 @@ public static class ManagerScene
 			On<UIShortcutLabel>(key);
 			units.Add(new Shortcut.Unit { key = KeyCode.F1 + i, keyOption = KeyOption.Down, combineOption = KeyCombine.None, button = main.mainTab.tabList[i] });
 		}
+		units.Add(new Shortcut.Unit { key = KeyCode.Q, keyOption = KeyOption.Down, combineOption = KeyCombine.Ctrl, target = go, functionName = "OnClickQuit" });
 		shortcut.units = units.ToArray();
 
 		// Home: the product tabs (education kits, DYNAMIXEL platform, all) and the setting and about tabs
@@ -147,7 +144,39 @@ public static class ManagerScene
 			table.controlTabGroup.tabWindowList.Add((Window)Add(table.controlTabGroup.transform, "tabWindowList" + i, type));
 		}
 
-		// Everything the scripts reach from here, then the references that the editor sets
+		// the keys (Inspector data): lists and the windows' OK buttons take the key focus, Tab going from OK to Cancel and back
+		// (not Cancel: a dialog opening with its Cancel focused would not focus its Next)
+		Finish(go, cam, c =>
+		{
+			Window w = c as Window;
+			if (c is UIItemsRootControl)
+				((UIControlBase)c).useKeyFocus = true;
+			if (w != null && w.okButton != null)
+				w.okButton.useKeyFocus = true;
+			if (w != null && w.okButton != null && w.cancelButton != null)
+			{
+				w.okButton.next = w.okButton.prev = w.cancelButton;
+				w.cancelButton.next = w.cancelButton.prev = w.okButton;
+			}
+		});
+		return go;
+	}
+
+	// A scene's root, inactive, with its (inactive) holder of list row prefabs.
+	internal static GameObject Begin(string name)
+	{
+		_made = new List<Component>();
+		_done = new HashSet<Component>();
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		_prefabs = New(go.transform, "prefabs");
+		_prefabs.gameObject.SetActive(false);
+		return go;
+	}
+
+	// Everything the scripts reach from here, then the references that the editor sets; then the root activated.
+	internal static void Finish(GameObject go, Transform cam, Action<Component> inspector = null)
+	{
 		for (int i = 0; i < _made.Count; ++i)
 			Fill(_made[i]);
 		foreach (Component c in _made)
@@ -161,10 +190,11 @@ public static class ManagerScene
 			if (window != null && !window.IsOpened)
 				for (int k = 0; k < window.transform.childCount; ++k)
 					window.transform.GetChild(k).gameObject.SetActive(false);
+			if (inspector != null)
+				inspector(c);
 		}
 
 		go.SetActive(true);
-		return go;
 	}
 
 	// The product lists of the Inspector: names as the device descriptions (src/ExternalXml) name them.
@@ -227,10 +257,10 @@ public static class ManagerScene
 	}
 
 	// A list: its panel, background, rows root, boundaries and the row prefab with its columns.
-	static UIList3 List(Transform parent, string name, Type[] columns)
+	internal static UIList3 List(Transform parent, string name, Type[] columns, Type type = null)
 	{
 		Transform t = New(parent, name);
-		UIList3 list = On<UIList3>(t);
+		UIList3 list = (UIList3)On(t, type ?? typeof(UIList3));
 		_done.Add(list);
 		list.panel = t.GetComponent<UIPanel>() ?? On<UIPanel>(t);
 		list.background = Add<UISprite>(t, "background");
@@ -253,7 +283,7 @@ public static class ManagerScene
 	}
 
 	// The window's OK and Cancel buttons.
-	static T Buttons<T>(T window, bool ok, bool cancel) where T : Window
+	internal static T Buttons<T>(T window, bool ok, bool cancel) where T : Window
 	{
 		if (ok) window.okButton = Add<UICommonButton>(window, "okButton");
 		if (cancel) window.cancelButton = Add<UICommonButton>(window, "cancelButton");
@@ -261,7 +291,7 @@ public static class ManagerScene
 	}
 
 	// Tab buttons (under parent) of a tab group, each opening its window.
-	static void Tabs(UITabButtonGroup group, Transform parent, string[] names, string[] texts, params Window[] windows)
+	internal static void Tabs(UITabButtonGroup group, Transform parent, string[] names, string[] texts, params Window[] windows)
 	{
 		for (int i = 0; i < names.Length; ++i)
 		{
@@ -317,6 +347,8 @@ public static class ManagerScene
 			button.label.text = text;
 		if (button != null && c.name.StartsWith("baudrateButtons"))
 			button.label.text = Enum.GetName(typeof(BaudrateV2Type), int.Parse(c.name.Substring("baudrateButtons".Length)));
+		if (c is UIToggleButton && c.transform.parent.GetComponent<DialogBaudrateWindow>() != null)
+			((UIToggleButton)c).autoChangeState = true; // the baud rate step's options and rates: a click turns them on or off
 	}
 
 	static bool IsSingleton(Type type)
@@ -356,7 +388,7 @@ public static class ManagerScene
 		}
 	}
 
-	static void Set(object target, string field, object value)
+	internal static void Set(object target, string field, object value)
 	{
 		for (Type type = target.GetType(); type != null; type = type.BaseType)
 		{
@@ -369,23 +401,23 @@ public static class ManagerScene
 		}
 	}
 
-	static Transform New(Transform parent, string name)
+	internal static Transform New(Transform parent, string name)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent;
 		return go.transform;
 	}
 
-	static T Add<T>(Component parent, string name) where T : Component
+	internal static T Add<T>(Component parent, string name) where T : Component
 	{
 		return (T)Add(parent.transform, name, typeof(T));
 	}
 
 	// A child object named name with a component of the type (and a collider for what takes the pointer).
-	static Component Add(Transform parent, string name, Type type)
+	internal static Component Add(Transform parent, string name, Type type)
 	{
-		if (type == typeof(UIList3))
-			return List(parent, name, new[] { typeof(UILabel) });
+		if (typeof(UIList3).IsAssignableFrom(type))
+			return List(parent, name, new[] { typeof(UILabel) }, type);
 		Transform t = New(parent, name);
 		if (type == typeof(Transform))
 			return t;
@@ -394,14 +426,14 @@ public static class ManagerScene
 		return On(t, type);
 	}
 
-	static T On<T>(Component where) where T : Component
+	internal static T On<T>(Component where) where T : Component
 	{
 		return (T)On(where.transform, typeof(T));
 	}
 
 	static readonly MethodInfo _addComponent = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
 
-	static Component On(Transform where, Type type)
+	internal static Component On(Transform where, Type type)
 	{
 		Component c = (Component)_addComponent.MakeGenericMethod(type).Invoke(where.gameObject, null);
 		Defaults(c);

@@ -11,12 +11,15 @@ using UnityEngine;
 /// The start: loads a scene (ManagerMain's by default) and runs the frame loop in real time, reading commands
 /// from standard input between frames, one a line (end of input ends the program):
 ///   click PATH | dblclick PATH | type PATH TEXT | key [MODIFIER+]KEYCODE | wait SECONDS | screen | quit
+///   rclick PATH (right button) | hold KEYCODE / release KEYCODE (a key held across commands, e.g. LeftShift for a Shift-click)
+///   scroll PATH DELTA (the wheel over it) | drag PATH DX DY (press, hold, move by DX DY pixels, release) | hover PATH
 /// PATH names objects from the scene's root ("ManagerMain/homeWindow/firmwareInfoButton1"); a list's row is
 /// the list's path, '#' and the row's index ("ManagerMain/homeWindow/allProductWindow/productList#2").
 /// </summary>
 public static class Program
 {
-	static readonly Dictionary<string, Func<GameObject>> _scenes = new Dictionary<string, Func<GameObject>> { { "ManagerMain", ManagerScene.Build } };
+	static readonly Dictionary<string, Func<GameObject>> _scenes = new Dictionary<string, Func<GameObject>> { { "ManagerMain", ManagerScene.Build }, { "Controls", ControlsScene.Build },
+		{ "View3D", View3DScene.Build }, { "Graph", GraphScene.Build } };
 	static readonly ConcurrentQueue<string> _lines = new ConcurrentQueue<string>();
 	static readonly Stopwatch _clock = Stopwatch.StartNew();
 	static double _lastFrame;
@@ -55,15 +58,16 @@ public static class Program
 			Frame();
 			if (Host.QuitRequested)
 				Environment.Exit(0);
-			double sleep = _lastFrame + 1.0 / 60 - _clock.Elapsed.TotalSeconds;
-			if (sleep > 0)
-				Thread.Sleep(TimeSpan.FromSeconds(sleep));
 		}
 	}
 
-	// One frame of the player loop, its delta the real time since the last one.
+	// One frame of the player loop, its delta the real time since the last one; frames come at most 60 a second, as the
+	// program asks (Application.targetFrameRate; its reads count time in frames) and as the tests' device stand-in needs the CPU.
 	public static void Frame()
 	{
+		double sleep = _lastFrame + 1.0 / 60 - _clock.Elapsed.TotalSeconds;
+		if (sleep > 0)
+			Thread.Sleep(TimeSpan.FromSeconds(sleep));
 		double now = _clock.Elapsed.TotalSeconds;
 		Host.Frame((float)(now - _lastFrame));
 		_lastFrame = now;
@@ -78,7 +82,7 @@ public static class Program
 		if (words.Length == 0)
 			return 0;
 		GameObject target = null;
-		if (words[0] == "click" || words[0] == "dblclick" || words[0] == "type")
+		if (words[0] == "click" || words[0] == "dblclick" || words[0] == "type" || words[0] == "rclick" || words[0] == "scroll" || words[0] == "drag" || words[0] == "hover")
 		{
 			target = words.Length > 1 ? Find(root, words[1]) : null;
 			if (target == null)
@@ -92,14 +96,18 @@ public static class Program
 			case "click":
 			case "dblclick":
 			case "type":
-				// the left button held while NGUI sends the press, release and click(s)
-				Host.MouseButton(0, true);
+			case "rclick":
+				// the pointer over the object, the button pressed and released; NGUI sends the press, release and click(s)
+				int button = words[0] == "rclick" ? 1 : 0;
+				UICamera.Hover(target, true);
+				Host.MouseButton(button, true);
+				Frame();
+				Host.MouseButton(button, false);
 				Frame();
 				if (words[0] == "dblclick")
 					UICamera.DoubleClick(target);
 				else
 					UICamera.Click(target);
-				Host.MouseButton(0, false);
 				Frame();
 				if (words[0] != "type")
 					break;
@@ -120,6 +128,44 @@ public static class Program
 					Host.KeyUp(keys[i]);
 				Frame();
 				break;
+			case "hold":
+			case "release":
+				KeyCode held;
+				if (words.Length < 2 || !Enum.TryParse(words[1], true, out held))
+				{
+					Console.WriteLine("! no key " + (words.Length > 1 ? words[1] : string.Empty));
+					return 0;
+				}
+				if (words[0] == "hold")
+					Host.KeyDown(held);
+				else
+					Host.KeyUp(held);
+				Frame();
+				break;
+			case "scroll":
+				UICamera.Scroll(target, words.Length > 2 ? float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture) : 0f);
+				Frame();
+				break;
+			case "hover":
+				UICamera.Hover(target, true);
+				Frame();
+				break;
+			case "drag":
+				// pressed, held a little (as a drag starts after a moment), moved, released
+				string[] xy = (words.Length > 2 ? words[2] : "0 0").Split(' ');
+				Vector2 delta = new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), xy.Length > 1 ? float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture) : 0f);
+				UICamera.Hover(target, true);
+				Host.MouseButton(0, true);
+				Frame();
+				UICamera.Press(target, true);
+				for (double until = Now + 0.3; Now < until; Thread.Sleep(15))
+					Frame();
+				UICamera.Drag(target, delta);
+				Frame();
+				UICamera.Press(target, false);
+				Host.MouseButton(0, false);
+				Frame();
+				break;
 			case "wait":
 				double seconds;
 				if (words.Length > 1 && double.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
@@ -133,7 +179,8 @@ public static class Program
 				Application.Quit();
 				break;
 			default:
-				Console.WriteLine("! unknown command: " + line);
+				if (!PartsCommands.Run(root, line))
+					Console.WriteLine("! unknown command: " + line);
 				break;
 		}
 		return 0;
@@ -183,12 +230,26 @@ public static class Program
 			sb.AppendLine("[" + path + "]");
 			Walk(t, string.Empty, (lt, labelPath) =>
 			{
+				// an IMGUI text (a text editor's, UILogger2's) shows as a label does
+				string imgui = lt.GetComponent<UITextEditor>() != null ? lt.GetComponent<UITextEditor>().Text : lt.GetComponent<UILogger2>() != null ? lt.GetComponent<UILogger2>().cacheText : null;
+				if (!string.IsNullOrEmpty(imgui) && Window.FindWindow(lt) == window)
+					sb.AppendLine("  " + PathOf(lt, t) + ": " + imgui.TrimEnd('\n').Replace("\n", "\n    "));
 				UILabel label = lt.GetComponent<UILabel>();
 				if (label == null || !label.enabled || string.IsNullOrEmpty(label.text) || Window.FindWindow(lt) != window || lt.localScale.x < 0.001f)
 					return;
-				sb.AppendLine("  " + PathOf(lt, t) + ": " + label.text.Replace("\n", "\n    "));
+				// a list row's label tells the row's state: picked (right-button pick: picked 2) or disabled
+				UIItemBase row = lt.parent.GetComponent<UIItemBase>();
+				string state = row == null ? string.Empty : !row.IsEnabled ? " (disabled)" : row.SelectedState == SelectedState.Selected1 ? " (picked)"
+					: row.SelectedState == SelectedState.Selected2 ? " (picked 2)" : string.Empty;
+				// a button's label tells a disabled button, and a toggle that is on
+				UIStateButton button = lt.parent.GetComponent<UIStateButton>();
+				if (button != null && button.label == label)
+					state = (button.IsEnabled ? string.Empty : " (disabled)") + (button is UIToggleButton && ((UIToggleButton)button).IsChecked ? " (on)" : string.Empty);
+				sb.AppendLine("  " + PathOf(lt, t) + ": " + label.text.Replace("\n", "\n    ") + state);
 			});
 		});
+		if (!string.IsNullOrEmpty(UITooltip.text))
+			sb.AppendLine("(tooltip) " + UITooltip.text);
 		return sb.ToString();
 	}
 

@@ -1,7 +1,8 @@
 // Stand-in for NGUI's UICamera (derives from CachedComponentBase in the project's copy): the input router.
 // Events reach GameObjects as NGUI sends them: SendMessage(name, arg, DontRequireReceiver) to active objects.
 // Each Update sends the typed text (Input.inputString) as OnInput(string) and the keys pressed as
-// OnKey(KeyCode) to the selected object. There are no raycasts: the pointer's part is the host's input
+// OnKey(KeyCode) to the selected object; Escape clears the selection; a pointer resting on an object for tooltipDelay
+// sends it OnTooltip(true). There are no raycasts: the pointer's part is the host's input
 // entry below (Hover, Press, Click, DoubleClick, Scroll, Drag), the host naming the object acted on.
 using UnityEngine;
 
@@ -31,6 +32,9 @@ public class UICamera : CachedComponentBase
 	public static Vector2 lastTouchPosition = Vector2.zero;
 
 	private Camera _camera;
+	private static float _hoverStart;
+	private static bool _tooltipShown;
+	public float tooltipDelay = 1f;
 
 	public Camera cachedCamera
 	{
@@ -68,12 +72,20 @@ public class UICamera : CachedComponentBase
 	protected void Update()
 	{
 		UseCamera();
+		// as NGUI: the pointer resting on an object for tooltipDelay shows its tooltip (OnTooltip(true))
+		if (current == this && hoveredObject != null && !_tooltipShown && Time.realtimeSinceStartup - _hoverStart >= tooltipDelay)
+		{
+			_tooltipShown = true;
+			Notify(hoveredObject, "OnTooltip", true);
+		}
 		if (current != this || _selected == null) return;
 		currentTouch = _mouse;
 		string input = Input.inputString;
 		if (!string.IsNullOrEmpty(input)) Notify(_selected, "OnInput", input);
 		foreach (KeyCode key in _keys)
 			if (_selected != null && Input.GetKeyDown(key)) Notify(_selected, "OnKey", key);
+		// as NGUI: the cancel key clears the selection
+		if (Input.GetKeyDown(KeyCode.Escape)) selectedObject = null;
 		currentTouch = null;
 	}
 
@@ -81,6 +93,9 @@ public class UICamera : CachedComponentBase
 	public static void Hover(GameObject go, bool isOver)
 	{
 		if (isOver == (hoveredObject == go)) return;
+		if (_tooltipShown && hoveredObject != null) Notify(hoveredObject, "OnTooltip", false);
+		_tooltipShown = false;
+		_hoverStart = Time.realtimeSinceStartup;
 		Begin(go);
 		if (isOver && hoveredObject != null) Notify(hoveredObject, "OnHover", false);
 		hoveredObject = isOver ? go : null;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class BluetoothDeviceScript
 {
-	public static bool IsSupportedBLE { get { return false; } }
+	public static bool IsSupportedBLE { get { return true; } }
 
 	// uuid -> name of the peripherals a scan found
 	public Dictionary<string, string> discovered = new Dictionary<string, string>();

@@ -172,8 +172,10 @@ namespace UnityEngine
 		public static bool changed { get; set; }
 		static GUI() { color = Color.white; }
 
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
+		// Not drawn: the text of each label of the last repaint is kept for the host (Host.GuiLabels).
+		internal static readonly List<string> _labels = new List<string>();
+		public static void Label(Rect position, string text) { if (Event.current != null && Event.current.type == EventType.Repaint) _labels.Add(text); }
+		public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
 		public static bool Button(Rect position, string text) { GUIUtility.GetControlID(FocusType.Passive); return false; }
 		public static string TextArea(Rect position, string text) { return GUIUtility.DoTextField(text, -1, true); }
 		public static void SetNextControlName(string name) { GUIUtility._nextName = name; }

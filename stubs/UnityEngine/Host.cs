@@ -2,7 +2,8 @@
 // Frame(dt) runs one frame in Unity's order:
 //   advance Time; take the queued input into Input for this frame; Start (components enabled, not started yet);
 //   Update; coroutines (null, elapsed WaitForSeconds); LateUpdate; OnGUI (Layout + each queued key event, then Layout + Repaint);
-//   WaitForEndOfFrame coroutines; pending Destroy; clear the per-frame input (GetKeyDown/Up, inputString, scroll).
+//   WaitForEndOfFrame coroutines; pending Destroy; clear the per-frame input (inputString, scroll; GetKeyDown/Up at the next frame's input,
+//   so that the host's input entries between frames, e.g. NGUI's click after a release, see the frame's presses and releases).
 // Input given between frames (KeyDown, KeyUp, Type, MouseButton, Scroll) takes effect at the next Frame; a release queued
 // in the same frame as its press waits for the following frame, so the key is seen held for one frame. As in Unity, OnGUI
 // gets for a key a KeyDown event with its keyCode, then (for a typed character) a KeyDown event with the character and KeyCode.None.
@@ -24,11 +25,11 @@ namespace UnityEngine
 
 		/// <summary>Set when Application.Quit() ran and nobody called Application.CancelQuit().</summary>
 		public static bool QuitRequested { get; internal set; }
-		/// <summary>The PlayerPrefs file; default: PlayerPrefs.txt in Application.persistentDataPath. Changing it reloads PlayerPrefs.</summary>
+		/// <summary>The PlayerPrefs file; default: PlayerPrefs.txt in Application.persistentDataPath. Setting it reloads PlayerPrefs from the file.</summary>
 		public static string PlayerPrefsPath
 		{
 			get { return _prefsPath ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); }
-			set { _prefsPath = value; }
+			set { _prefsPath = value; PlayerPrefs._loadedFrom = null; }
 		}
 		/// <summary>Application.dataPath (default: the src/Assets folder above the current directory).</summary>
 		public static string DataPath { get { return Application.dataPath; } set { Application._dataPath = value; } }
@@ -42,6 +43,8 @@ namespace UnityEngine
 		public static void Type(string text) { _queue.Add(new Queued { kind = 2, text = text }); }
 		public static void MouseButton(int button, bool down) { _queue.Add(new Queued { kind = down ? 0 : 1, key = KeyCode.Mouse0 + button }); }
 		public static void Scroll(float delta) { _queue.Add(new Queued { kind = 3, value = delta }); }
+		/// <summary>The text of the IMGUI labels (GUI.Label) of the last frame's repaint.</summary>
+		public static string[] GuiLabels { get { return GUI._labels.ToArray(); } }
 		public static Vector3 MousePosition { get { return Input.mousePosition; } set { Input.mousePosition = value; } }
 
 		/// <summary>The GameObjects without a parent, in creation order.</summary>
@@ -79,13 +82,12 @@ namespace UnityEngine
 
 			foreach (Event e in events) { GuiPass(new Event(EventType.Layout)); GuiPass(e); }
 			GuiPass(new Event(EventType.Layout));
+			GUI._labels.Clear();
 			GuiPass(new Event(EventType.Repaint));
 			Event.current = null;
 
 			Engine.Resume(true);
 			Engine.ProcessDestroy();
-			Input.down.Clear();
-			Input.up.Clear();
 			Input._inputString = string.Empty;
 			Input._scroll = 0;
 		}
@@ -141,6 +143,9 @@ namespace UnityEngine
 		static List<Event> TakeInput()
 		{
 			var events = new List<Event>();
+			// pressed/released in the last frame until now: the host's pointer events between frames belong to that frame
+			Input.down.Clear();
+			Input.up.Clear();
 			int i = 0;
 			for (; i < _queue.Count; i++)
 			{
@@ -185,6 +190,8 @@ namespace UnityEngine
 		static char CharOf(KeyCode k)
 		{
 			bool shift = Input.held.Contains(KeyCode.LeftShift) || Input.held.Contains(KeyCode.RightShift);
+			// with Ctrl a letter types its control character (Ctrl+A: 1), as on Windows
+			if (k >= KeyCode.A && k <= KeyCode.Z && (Input.held.Contains(KeyCode.LeftControl) || Input.held.Contains(KeyCode.RightControl))) return (char)(k - KeyCode.A + 1);
 			if (k >= KeyCode.A && k <= KeyCode.Z) return shift ? char.ToUpperInvariant((char)k) : (char)k;
 			if (k >= KeyCode.Space && k <= KeyCode.Tilde) return (char)k;
 			if (k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9) return (char)('0' + (k - KeyCode.Keypad0));

@@ -85,7 +85,7 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, string> _prefs;
-		static string _loadedFrom;
+		internal static string _loadedFrom;
 		internal static bool _changed;
 
 		static Dictionary<string, string> Prefs

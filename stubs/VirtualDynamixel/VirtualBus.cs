@@ -232,10 +232,32 @@ public class VirtualBus : IDisposable
 		return body.ToArray();
 	}
 
+	// In-process use, without the line (the Bluetooth LE plugin's stand-in): the bytes written at 57600 bps in, the answers out.
+	public byte[] Exchange(byte[] data)
+	{
+		lock (Devices)
+		{
+			_replies = new List<byte>();
+			_speed = 57600;
+			_rx.AddRange(data);
+			Parse();
+			byte[] answers = _replies.ToArray();
+			_replies = null;
+			return answers;
+		}
+	}
+
+	private List<byte> _replies;
+
+	// When set, changes each answer before it goes out (a line fault: a corrupt reply, a reply from another ID).
+	public Func<byte[], byte[]> Tamper;
+
 	private void Send(byte[] data, string from)
 	{
+		if (Tamper != null) data = Tamper(data);
 		if (data.Length == 0)
 			return;
+		if (_replies != null) { _replies.AddRange(data); return; }
 		if (Verbose) Log.WriteLine("{0} -> {1}: {2}", _speed, from, data[0] == 0xFF ? Hex(data) : Text(data, data.Length));
 		for (int done = 0; done < data.Length;)
 		{
@@ -250,6 +272,7 @@ public class VirtualBus : IDisposable
 
 	public void Dispose()
 	{
+		if (_stop) return; // once: its descriptors may be another's by now
 		_stop = true;
 		if (_thread != null) _thread.Join();
 		if (LinkName != null) unlink(LinkName);

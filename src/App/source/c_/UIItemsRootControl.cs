@@ -586,9 +586,9 @@ public abstract class UIItemsRootControl : UIItemsRootBase
         }
         else
         {
-            while (IsPicked)
+            for (int i = PickedItems.Count - 1; i >= 0; i--)
             {
-                ForceMultiPick(PickedLast, SelectedState.Deselected, false);
+                ForceMultiPick(PickedItems[i], SelectedState.Deselected, false);
             }
         }
     }

@@ -674,7 +674,10 @@ public abstract class BluetoothBase
 		yield return mono.StartCoroutine(_RxPacketAsync(result, rxPacket, debug));
 		// if different
 		if (result.data == COMM_RESULT.RX_SUCCESS && txPacket[4] != 254 && txPacket[4] != rxPacket.data[4])
+		{
+			rxPacket.data = null;
 			yield return mono.StartCoroutine(_RxPacketAsync(result, rxPacket, debug));
+		}
 	}
 
 	public IEnumerator PingDxlAsyncOld(CoroutineCommResult result, int id, PingInfo ping, bool debug = true)

@@ -56,7 +56,7 @@ public class Graph : CachedComponentBase
 	{
 		for (int ix = 0, length = CachedTransform.childCount; ix < length; ++ix)
 		{
-			DestroyImmediate(CachedTransform.GetChild(ix).gameObject);
+			DestroyImmediate(CachedTransform.GetChild(0).gameObject);
 		}
 	}
 

@@ -145,7 +145,7 @@ public class UIFileWindow : Window, IFileWindow
 			if (!Directory.Exists(SybeVelPath.DefaultDirectory))
 				Directory.CreateDirectory(SybeVelPath.DefaultDirectory);
 		}
-		string startPath = Configuration.GetValue("dialogPathKey");
+		string startPath = PlayerPrefs.GetString("dialogPathKey");
 
 		if(!File.Exists(startPath) && !Directory.Exists(startPath))
 			startPath = SybeVelPath.DefaultDirectory;

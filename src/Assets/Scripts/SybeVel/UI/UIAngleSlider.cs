@@ -284,7 +284,7 @@ public class UIAngleSlider : RNguiIncreaseDecrease
             return;
         }
 
-        string inputStr = numericInput.text.Replace(" ", string.Empty);
+        string inputStr = numericInput.text.Replace(string.Format(" ({0})", SingletonBase<Localization>.Instance.Get("degrees")), string.Empty).Replace(" ", string.Empty);
 
         if (string.IsNullOrEmpty(inputStr))
         {

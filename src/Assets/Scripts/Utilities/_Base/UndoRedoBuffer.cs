@@ -72,7 +72,7 @@ public class UndoRedoBuffer
 	{
 		while (this._Idx < this._LastIndex)
 		{
-			this._buffer.Remove(this._buffer[this._Idx + 1]);
+			this._buffer.RemoveAt(this._Idx + 1);
 		}
 		this._buffer.Add(data);
 		this._Idx = this._Idx + 1;

@@ -20,7 +20,7 @@ public class OSXFileWindow : IFileWindow
 
         if(_saveOrOpen)
         {
-            CurrentSavePath = PlatformPluginsManager.openSaveFilePanel(Configuration.GetValue("dialogPathKey"), filter);
+            CurrentSavePath = PlatformPluginsManager.openSaveFilePanel(UnityEngine.PlayerPrefs.GetString("dialogPathKey"), filter);
             CurrentSaveName = Path.GetFileNameWithoutExtension(CurrentSavePath);
             if(String.IsNullOrEmpty(CurrentSavePath))
             {
@@ -39,7 +39,7 @@ public class OSXFileWindow : IFileWindow
         }
         else
         {
-            CurrentOpenPath = PlatformPluginsManager.openOpenFilePanel(Configuration.GetValue("dialogPathKey"), filter);
+            CurrentOpenPath = PlatformPluginsManager.openOpenFilePanel(UnityEngine.PlayerPrefs.GetString("dialogPathKey"), filter);
 
             if(String.IsNullOrEmpty(CurrentOpenPath))
             {

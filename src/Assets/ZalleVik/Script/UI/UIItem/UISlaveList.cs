@@ -35,9 +35,9 @@ public class UISlaveList : UIList3
 		}
 		else
 		{
-			while (this.IsPicked)
+			for (int i = PickedItems.Count - 1; i >= 0; i--)
 			{
-				this.ForceMultiPick(this.PickedLast, SelectedState.Deselected, false);
+				this.ForceMultiPick(this.PickedItems[i], SelectedState.Deselected, false);
 			}
 		}
 	}
