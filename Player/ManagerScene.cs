@@ -27,7 +27,8 @@ public static class ManagerScene
 		{ "dynamixelPlatformButton", "DYNAMIXEL Platform" }, { "allProductButton", "All" }, { "settingButton", "Setting" }, { "aboutButton", "About" },
 		{ "hotkeys", "Hotkeys" }, { "homepageButton", "Homepage" }, { "supportButton", "Support" }, { "searchButton", "Search" },
 		{ "torqueOnOffButton", "Torque On" }, { "factoryResetButton", "Factory Reset" }, { "rebootButton", "Reboot" }, { "refresh", "Refresh" },
-		{ "autoSearch", "Auto Search" }, { "basicOption", "Basic" }, { "advancedOption", "Advanced" }, { "customOption", "Custom" }, { "saveButton", "Save" } };
+		{ "autoSearch", "Auto Search" }, { "basicOption", "Basic" }, { "advancedOption", "Advanced" }, { "customOption", "Custom" }, { "saveButton", "Save" },
+		{ "resetButton", "Reset" }, { "degreeZeroButton", "0°" }, { "degreePlus90Button", "+90°" }, { "degreeMinus90Button", "-90°" }, { "cwButton", "CW" }, { "ccwButton", "CCW" } };
 
 	static List<Component> _made;
 	internal static HashSet<Component> _done;
@@ -158,7 +159,25 @@ public static class ManagerScene
 				w.okButton.next = w.okButton.prev = w.cancelButton;
 				w.cancelButton.next = w.cancelButton.prev = w.okButton;
 			}
+			// a value field sends its controller what is typed; the control table's show whole numbers and step by one
+			if (c is UIValueController)
+			{
+				UIInput typed = c.transform.Find("_input").GetComponent<UIInput>();
+				typed.eventReceiver = c.gameObject;
+				typed.functionName = "OnSubmit";
+			}
+			if (c is UIToggleButton && c.transform.parent.GetComponent<OperationWindow>() != null)
+				((UIToggleButton)c).autoChangeState = true; // a flag's bits, a speed's CW/CCW: a click turns them on or off
+			if (c is UIValueController && c.transform.parent.GetComponent<ControlWindow>() != null)
+			{
+				((UIValueController)c).CtrlValue.format = "0";
+				((UIValueController)c).CtrlValue.stepSize = 1;
+			}
 		});
+		// the inputs print with a font (as the prefabs' labels have one)
+		UIFont font = On<UIFont>(New(root, "font"));
+		foreach (UIInput input in root.GetComponentsInChildren<UIInput>(true))
+			input.label.font = font;
 		return go;
 	}
 

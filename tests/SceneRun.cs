@@ -13,6 +13,7 @@ public sealed class SceneRun : IDisposable
 	public SceneRun(Func<GameObject> build = null, bool keepPrefs = false)
 	{
 		Host.Reset();
+		Context.Menu.Product = null; // a static of the program's, empty in a new process
 		string prefs = Path.Combine(Path.GetTempPath(), "rplus-test-prefs.txt");
 		if (!keepPrefs && File.Exists(prefs))
 			File.Delete(prefs);

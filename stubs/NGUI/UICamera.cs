@@ -84,9 +84,15 @@ public class UICamera : CachedComponentBase
 		if (!string.IsNullOrEmpty(input)) Notify(_selected, "OnInput", input);
 		foreach (KeyCode key in _keys)
 			if (_selected != null && Input.GetKeyDown(key)) Notify(_selected, "OnKey", key);
-		// as NGUI: the cancel key clears the selection
-		if (Input.GetKeyDown(KeyCode.Escape)) selectedObject = null;
+		// as NGUI: the cancel key clears the selection (at the frame's end: this frame's OnGUI still sees the input that had the key)
+		if (Input.GetKeyDown(KeyCode.Escape)) StartCoroutine(Deselect());
 		currentTouch = null;
+	}
+
+	private System.Collections.IEnumerator Deselect()
+	{
+		yield return new WaitForEndOfFrame();
+		selectedObject = null;
 	}
 
 	#region Host input entry (the pointer over, pressing, clicking... the given object)

@@ -8,7 +8,7 @@ using System.Threading;
 
 public static class BusProgram
 {
-	public static readonly string[] DefaultDevices = { "OpenCM9.04:200:57600:2", "XL430-W250:1:57600:2", "AX-12A:2:1000000:1" };
+	public static readonly string[] DefaultDevices = { "OpenCM9.04:200:57600:2", "XL430-W250:1:57600:2", "XL430-W250:2:1000000:1" };
 
 	public static int Main(string[] args)
 	{

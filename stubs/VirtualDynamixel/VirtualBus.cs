@@ -163,15 +163,16 @@ public class VirtualBus : IDisposable
 			VirtualDevice.Error error;
 			byte[] reply = d.Execute(protocol, instruction, param, id == 254, out error);
 			if (reply != null)
-				Send(protocol == 2 ? Status2(deviceId, error, reply) : Status1(deviceId, error, reply), d.Name);
+				Send(protocol == 2 ? Status2(deviceId, error, reply, d.Find("Hardware Error Status") != null && d["Hardware Error Status"] != 0) : Status1(deviceId, error, reply), d.Name);
 		}
 	}
 
 	private static readonly byte[] Error2 = { 0, 2, 5, 6, 7 }, Error1 = { 0, 0x40, 0x40, 0x08, 0x08 };
 
-	public static byte[] Status2(int id, VirtualDevice.Error error, byte[] param)
+	// alert: the error's bit 7, set while the device has a hardware error
+	public static byte[] Status2(int id, VirtualDevice.Error error, byte[] param, bool alert = false)
 	{
-		var body = new List<byte> { 0x55, Error2[(int)error] };
+		var body = new List<byte> { 0x55, (byte)(Error2[(int)error] | (alert ? 0x80 : 0)) };
 		body.AddRange(param);
 		var packet = new List<byte> { 0xFF, 0xFF, 0xFD, 0x00, (byte)id, 0, 0 };
 		for (int i = 0; i < body.Count; i++)

@@ -32,6 +32,10 @@ public class VirtualDevice
 	private int _id, _baudrate, _protocol, _firmware;
 	private readonly StringBuilder _line = new StringBuilder();
 	private List<byte> _image;
+	private bool _blockDone;
+	// The XL-320's loader (model 350) takes "L" at once and the image in 128-byte blocks, each with its byte sum, answering
+	// "O:" (then "X" from the program for the next) or "X:".
+	private bool Blocks { get { return ModelNumber == 350; } }
 
 	public bool IsController { get { return Type.StartsWith("Controller"); } }
 
@@ -177,6 +181,7 @@ public class VirtualDevice
 				return broadcast || level < 1 ? null : reply;
 			case 3: // WRITE
 				int skip = v2 ? 2 : 1;
+				if (IsController && address == 21 && param.Length == skip + 1 && param[skip] == 4) { InLoader = true; break; } // the program's "enter the boot loader"
 				error = address < 0 || param.Length <= skip ? Error.Length : Write(address, new ArraySegment<byte>(param, skip, param.Length - skip).ToArray());
 				break;
 			case 6: // FACTORY_RESET (1.0: RESET): 0xFF all, 0x01 all but ID, 0x02 all but ID and baud rate
@@ -245,7 +250,7 @@ public class VirtualDevice
 	}
 
 	// The text bootloader (at BootloaderBaudrate): "#" in the boot window enters it; then line commands
-	// "L" (then the image and its byte sum), "v", "r", "go"/"exit". Returns what the loader prints.
+	// "L" (then the image and its byte sum), "v", "r", "go"/"exit" (the OpenCM9.04 also "AT&CTRST", "AT&GM"). Returns what the loader prints.
 	public string LoaderReceive(byte[] data, int count)
 	{
 		var output = new StringBuilder();
@@ -261,12 +266,20 @@ public class VirtualDevice
 					output.Append(c);
 				}
 			}
+			else if (_blockDone)
+			{
+				_blockDone = false;
+				if (c != 'X') { _image = null; FirmwareVersion = LatestVersion; i--; } // "X": the next block; else the image has ended
+			}
 			else if (_image != null)
+			{
 				_image.Add(data[i]);
+				if (Blocks && _image.Count == 129) output.Append(Block());
+			}
 			else if (c == '\r' || c == '\n')
 				output.Append(LoaderCommand());
-			else
-				_line.Append(c);
+			else if (_line.Append(c).ToString() == "L" && Blocks)
+				output.Append(LoaderCommand()); // the XL-320 takes "L" at once: its blocks follow
 		}
 		return output.ToString();
 	}
@@ -274,17 +287,34 @@ public class VirtualDevice
 	// The line has been quiet a while: an image has ended, or a command came without its line end.
 	public string LoaderIdle()
 	{
+		if (Blocks && _image != null && _image.Count > 0)
+			return Block();
 		if (_image != null && _image.Count > 0)
 		{
-			int sum = 0;
-			for (int i = 0; i < _image.Count - 1; i++)
-				sum += _image[i];
-			bool ok = (byte)sum == _image[_image.Count - 1];
+			bool ok = SumOk();
 			_image = null;
 			if (ok) FirmwareVersion = LatestVersion;
 			return ok ? "\r\nSuccess\r\n-" : "\r\nFail\r\n-";
 		}
 		return _image == null && _line.Length > 0 ? LoaderCommand() : "";
+	}
+
+	// The image (or block) ends with the byte sum of what comes before it.
+	private bool SumOk()
+	{
+		int sum = 0;
+		for (int i = 0; i < _image.Count - 1; i++)
+			sum += _image[i];
+		return (byte)sum == _image[_image.Count - 1];
+	}
+
+	private string Block()
+	{
+		bool ok = SumOk();
+		_image.Clear();
+		_blockDone = ok;
+		if (!ok) _image = null;
+		return ok ? "O:" : "X:";
 	}
 
 	private string LoaderCommand()
@@ -301,6 +331,10 @@ public class VirtualDevice
 			case "r":
 				FactoryReset(0xFF);
 				return "\r\nReset control_table\r\n-";
+			case "AT&CTRST" when ModelNumber == 400: // the OpenCM9.04's loader: reset the control table
+				FactoryReset(0xFF);
+				return "\r\nOK\r\n";
+			case "AT&GM" when ModelNumber == 400: // go to the main program
 			case "go":
 			case "exit":
 				InLoader = false;

@@ -799,7 +799,7 @@ public abstract class BluetoothBase
 		txPacket[1] = 255; // header
 		txPacket[2] = (byte)id;
 		txPacket[3] = 2; // length
-		txPacket[4] = 7; // INST_FACTORY_RESET;
+		txPacket[4] = 6; // INST_FACTORY_RESET;
 		txPacket[txPacket.Length - 1] = ManagerDataBase.CalcChecksum(txPacket);
 
 		yield return mono.StartCoroutine(_TxRxPacketAsyncOld(result, txPacket, rxpacket, true));

@@ -30,7 +30,8 @@ public class BluetoothForWindows : BluetoothBase
 		set { _writeTimeout = value; if (IsOpen()) Port.WriteTimeout = value; }
 	}
 
-	public override int BufferCount { get { return IsOpen() ? Port.BytesToRead : 0; } }
+	// a line gone (the adapter pulled out) has nothing to read: the write that follows fails (TX_FAIL)
+	public override int BufferCount { get { try { return IsOpen() ? Port.BytesToRead : 0; } catch (IOException) { return 0; } } }
 
 	public override bool IsSupportedBLE { get { return false; } }
 

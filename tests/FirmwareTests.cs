@@ -1,0 +1,214 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+// Issue 6: firmware update and recovery from the start, against the device stand-in's bootloader in-process on its own
+// links (/dev/ttyUSB98-99), and the rules they rest on.
+public class FirmwareTests
+{
+	const string Dialog = "ManagerMain/managingWindow/dialogFrameWindow/";
+	static readonly string Xml = BusProgram.FindXmlFolder();
+
+	static VirtualBus Bus(string link, params string[] devices)
+	{
+		VirtualBus bus = new VirtualBus(link, devices.Select(d => BusProgram.Parse(Xml, d)));
+		bus.Start();
+		return bus;
+	}
+
+	// From the start: opens the product (row of "All") and runs the function's button.
+	static SceneRun Start(int product, string button)
+	{
+		SceneRun run = new SceneRun();
+		run.WaitFor("R+ Manager 2.0 Light supports");
+		return run.Do("click ManagerMain/messageWindow/okButton", "click ManagerMain/homeWindow/allProductButton", "wait 0.1",
+			"dblclick ManagerMain/homeWindow/allProductWindow/productList#" + product, "wait 0.1", "click ManagerMain/messageWindow/okButton",
+			"click ManagerMain/managingWindow/functionButtons/" + button, "wait 0.1");
+	}
+
+	// Next, then at the port step the line's port picked and Next.
+	static SceneRun Connect(SceneRun run, string link)
+	{
+		run.Do("click " + Dialog + "nextButton1");
+		run.WaitFor("portList#0/column1");
+		int row = run.Find(Dialog + "portWindow").GetComponent<DialogPortWindow>().portList.items.FindIndex(r => r.GetData<string>(1).EndsWith("\n" + link));
+		return run.Do("click " + Dialog + "portWindow/portList#" + row, "click " + Dialog + "nextButton1");
+	}
+
+	// Update & Test with "All" to the update step, searching 57600 bps (and 1 Mbps).
+	static SceneRun ToUpdate(string link, bool both = false)
+	{
+		SceneRun run = Connect(Start(0, "managementButton"), link);
+		run.WaitFor("/baudrateWindow]");
+		if (!both)
+			run.Do("click " + Dialog + "baudrateWindow/baudrateButtons3");
+		run.Do("click " + Dialog + "nextButton1");
+		run.WaitFor("Search complete.", 20);
+		run.Do("wait 0.2", "click " + Dialog + "nextButton1");
+		run.WaitFor("A newer firmware is available");
+		return run;
+	}
+
+	[Fact]
+	public void UpdateNowEntersEachLoaderWritesTheImageAndRestoresBaudRateAndProtocol()
+	{
+		using (VirtualBus bus = Bus("/dev/ttyUSB98", "OpenCM9.04:200:57600:2:14", "XL430-W250:4:1000000:1:38", "XL-320:5:57600:2:21"))
+		using (SceneRun run = ToUpdate("/dev/ttyUSB98", true))
+		{
+			run.Do("click " + Dialog + "nextButton1");
+			string log = run.WaitFor("The firmware was installed.", 40);
+			Assert.Contains("▶ OpenCM9.04  ID[200] Update in progress...\n        ▶ OpenCM9.04  ID[200] Update is complete.", log);
+			Assert.Contains("▶ XL430-W250  ID[4] Update in progress...\n        ▶ XL430-W250  ID[4] Update is complete.", log);
+			Assert.Contains("▶ XL-320  ID[5] Update in progress...\n        ▶ XL-320  ID[5] Update is complete.", log); // in 128-byte blocks
+			VirtualDevice controller = bus.Devices[0], servo = bus.Devices[1];
+			Assert.Equal(new[] { 16, 46, 22 }, bus.Devices.Select(d => d.FirmwareVersion));
+			Assert.False(controller.InBoot || servo.InBoot);
+			Assert.Equal(new[] { 1, 1000000 }, new[] { servo.Protocol, servo.Baudrate }); // back as found (1 Mbps: behind the controller)
+			Assert.Equal(0, servo["Torque Enable"]);
+		}
+	}
+
+	[Fact]
+	public void ALoaderThatNeverAnswersFailsTheUpdateAndUpdateLaterGoesToTheTestStep()
+	{
+		using (VirtualBus bus = Bus("/dev/ttyUSB98", "XL-320:1:57600:2:21")) // above the minimum version: may wait
+		using (SceneRun run = ToUpdate("/dev/ttyUSB98"))
+		{
+			bus.Tamper = reply => reply.Length > 0 && reply[0] == 0xFF ? reply : new byte[0]; // packets answered, the loader's text lost
+			run.Do("click " + Dialog + "nextButton1");
+			string screen = run.WaitFor("The firmware could not be installed.", 20);
+			Assert.Contains("The firmware could not be installed.", screen);
+			Assert.Contains("Update Now", run.WaitFor("Update Now", 2)); // back to the update step
+			Assert.EndsWith("▶ XL-320  ID[1] Update in progress...\n    ▶ XL-320  ID[1] Update failed.",
+				run.Find(Dialog + "progressWindow").GetComponent<DialogProgressWindow>().messageViewer.Text);
+			Assert.Equal(21, bus.Devices[0].FirmwareVersion);
+
+			bus.Tamper = null;
+			lock (bus.Devices) bus.Devices[0].InLoader = false; // turned off and on
+			run.Do("click " + Dialog + "nextButton2");
+			Assert.Contains("controlItemList#0/column2", run.WaitFor("controlItemList#0/column2"));
+		}
+	}
+
+	// Firmware Recovery of the product (row of "All"): its first caution, the port, its second caution while the loader is searched.
+	static SceneRun ToSecondCaution(int product, string link)
+	{
+		SceneRun run = Start(product, "recoveryButton").Do("click " + Dialog + "nextButton1", "wait 0.2", "click " + Dialog + "nextButton1", "wait 0.2");
+		Assert.Contains("● Before recovering the controller (OpenCM9.04)", run.Screen);
+		return Connect(run, link);
+	}
+
+	[Fact]
+	public void RecoveryFindsTheControllersLoaderShowsBothVersionsAndRestoresIt()
+	{
+		using (VirtualBus bus = Bus("/dev/ttyUSB98", "OpenCM9.04:200:57600:2:14:loader"))
+		using (SceneRun run = ToSecondCaution(1, "/dev/ttyUSB98"))
+		{
+			Assert.Contains("The boot loader was found.", run.WaitFor("The boot loader was found."));
+			Assert.Contains("noticeLabel: Keep the USB cable connected", run.Screen);
+			run.Do("click " + Dialog + "nextButton1", "wait 0.3");
+			string versions = run.Screen;
+			Assert.Contains("- OpenCM9.04 (Boot loader)\n    \n    \n    ● Version\n    \n      - 1.00", versions);
+			Assert.Contains("- OpenCM9.04\n    \n    \n    ● Version\n    \n      - 16", versions);
+			run.Do("click " + Dialog + "nextButton1");
+			Assert.Contains("The firmware was installed.", run.WaitFor("The firmware was installed.", 20));
+			Assert.Equal(16, bus.Devices[0].FirmwareVersion);
+			Assert.False(bus.Devices[0].InLoader);
+		}
+	}
+
+	[Fact]
+	public void RecoveryWithoutALoaderGoesBackAndALoaderOfAnotherNameIsRefused()
+	{
+		using (VirtualBus bus = Bus("/dev/ttyUSB98", "OpenCM9.04:200:57600:2"))
+		using (SceneRun run = ToSecondCaution(1, "/dev/ttyUSB98"))
+		{
+			Assert.Contains("The boot loader was not found.", run.WaitFor("The boot loader was not found."));
+			run.WaitFor("/portWindow]", 2);
+			lock (bus.Devices)
+			{
+				bus.Devices[0].InLoader = true;
+				bus.Devices[0].BootloaderName = "CM-530";
+			}
+			run.Do("click " + Dialog + "nextButton1");
+			run.WaitFor("The boot loader was found.");
+			run.Do("click " + Dialog + "nextButton1", "wait 0.3");
+			Assert.Contains("- CM-530 (Boot loader)", run.Screen);
+			Assert.Contains("The boot loader does not match the selected product.", run.WaitFor("does not match"));
+		}
+	}
+
+	[Fact]
+	public void SelfCheckAndCalibrationSayComingSoon()
+	{
+		using (SceneRun run = Start(1, "managementButton").Do("click " + Dialog + "cancelButton", "click ManagerMain/confirmWindow/okButton", "wait 0.3"))
+		{
+			ManagingWindow managing = run.Find("ManagerMain/managingWindow").GetComponent<ManagingWindow>();
+			// the program disables both buttons for every product (RepoisiteFunctionButton): their handlers run them
+			foreach (UICommonButton button in new[] { managing.selfChecklistButton, managing.calibrationButton })
+			{
+				button.onClick();
+				Assert.Contains("This function is coming soon.", run.Do("wait 0.2").Screen);
+				run.Do("click " + Dialog + "nextButton1", "wait 0.3");
+				Assert.DoesNotContain("dialogFrameWindow]", run.Screen);
+			}
+		}
+	}
+
+	// The image is the release's file with its byte sum appended; the loader takes it with that sum only.
+	[Fact]
+	public void ImageCarriesItsByteSumAndALoaderRefusesAWrongOne()
+	{
+		using (VirtualBus bus = Bus("/dev/ttyUSB99", "OpenCM9.04:200:57600:2:14:loader"))
+		using (SceneRun run = new SceneRun())
+		{
+			byte[] file = File.ReadAllBytes(Path.Combine(Xml, "../ExternalBin/OpenCM9.04_v16.bin"));
+			byte[] image = ManagerDataBase.Instance.FindDescription("OpenCM9.04").LoadFirmwareWithBytesum();
+			Assert.Equal(file, image.Take(file.Length));
+			Assert.Equal((byte)file.Sum(b => b), image[file.Length]);
+
+			CoroutineBool connected = new CoroutineBool();
+			Await(run, PlatformPluginsManager.Instance.RequestConnectBluetooth("/dev/ttyUSB99", connected));
+			BluetoothBase line = PlatformPluginsManager.bluetooth;
+			line.SetBaudrate(Baudrate.BOOTLOADER);
+			Assert.Equal(1, Load(run, line, image.Take(file.Length).Concat(new[] { (byte)(image[file.Length] + 1) }).ToArray())); // "Fail"
+			Assert.Equal(14, bus.Devices[0].FirmwareVersion);
+			Assert.Equal(0, Load(run, line, image)); // "Success"
+			Assert.Equal(16, bus.Devices[0].FirmwareVersion);
+		}
+	}
+
+	// As _UpdateDevice sends it: "L", "Ready..", the image; then the index of "Success", "Fail", "Error" read.
+	static int Load(SceneRun run, BluetoothBase line, byte[] image)
+	{
+		CoroutineInt index = new CoroutineInt { data = -1 };
+		line.DiscardInBuffer();
+		line.WriteSafe("\rL\r", false);
+		line.SetReadTimeout(3000);
+		Await(run, line.ReadToAsync(null, index, false, "Ready.."));
+		Assert.Equal(0, index.data);
+		line.WriteSafe(image, image.Length, false);
+		Await(run, line.ReadToAsync(null, index, false, "Success", "Fail", "Error"));
+		line.SetReadTimeout(0);
+		return index.data;
+	}
+
+	static void Await(SceneRun run, IEnumerator routine)
+	{
+		bool done = false;
+		PlatformPluginsManager.Instance.StartCoroutine(Then(routine, () => done = true));
+		for (double until = Program.Now + 10; !done && Program.Now < until;)
+			run.Do("wait 0.01");
+		Assert.True(done);
+	}
+
+	static IEnumerator Then(IEnumerator routine, Action end)
+	{
+		yield return PlatformPluginsManager.Instance.StartCoroutine(routine);
+		end();
+	}
+}
