@@ -10,6 +10,6 @@ set +e
 xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe \
 	tests/bin/Debug/net48/Tests.dll -noshadow "$@" | tee /tmp/xunit.out
 status=${PIPESTATUS[0]}
-grep -oE 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+' /tmp/xunit.out | tail -1 |
+grep -aoE 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+' /tmp/xunit.out | tail -1 |
 	awk -F'[ ,]+' '{ printf "%d passed, %d failed\n", $2 - $4 - $6, $4 + $6 }'
 exit $status
