@@ -40,20 +40,7 @@ public static class ManagerScene
 		Transform root = go.transform;
 
 		// The managers wake first (as the project's script execution order has it), ManagerMain last.
-		UIRoot uiRoot = On<UIRoot>(root);
-		uiRoot.automatic = false;
-		uiRoot.manualHeight = 768;
-		On<AudioSource>(root);
-		On<UIAudioManager>(root);
-		On<RealDeltaTime>(root);
-		On<Localization>(root);
-		On<ViewPortRoot>(root).mainViewPortIndex = -1;
-		ScreenResolution screen = On<ScreenResolution>(root);
-		screen.fpsView = false;
-		screen.rootUI = uiRoot;
-		Transform cam = New(root, "camera");
-		On<Camera>(cam);
-		screen.cameraUI = On<UICamera>(cam);
+		Transform cam = Managers(root);
 		Products(On<ManagerDataBase>(root));
 		PlatformPluginsManager plugins = On<PlatformPluginsManager>(root);
 		On<UpdateCheck>(root);
@@ -62,15 +49,7 @@ public static class ManagerScene
 		shortcut.shortcutName = "mainTab";
 		ManagerMain main = On<ManagerMain>(root);
 		main.applicationName = "R+ Manager 2.0 Light";
-		main.poolRoot = New(root, "poolRoot");
-
-		// GUIMainBase's windows
-		main.dimWindow = Add<Window>(root, "dimWindow");
-		main.progressWindow = Add<UIProgressWindow>(root, "progressWindow");
-		main.confirmWindow = Buttons(Add<UIConfirmWindow>(root, "confirmWindow"), true, true);
-		main.messageWindow = Buttons(Add<UIConfirmWindow>(root, "messageWindow"), true, false);
-		main.promptWindow = Buttons(Add<UIPromptWindow>(root, "promptWindow"), true, true);
-		main.fileWindow = Buttons(Add<UIFileWindow>(root, "fileWindow"), true, true);
+		MainWindows(main, root);
 		main.contextMenuWindow = Add<UIContextMenuWindow>(root, "contextMenuWindow");
 		// messages: a toast (no logger: ManagerMain's long notices, which a logger drops, must show)
 		Add<UIToastWindow>(root, "toastWindow");
@@ -194,6 +173,38 @@ public static class ManagerScene
 	}
 
 	// Everything the scripts reach from here, then the references that the editor sets; then the root activated.
+	// The UI's root, camera and the managers every scene's UI reaches; returns the camera.
+	internal static Transform Managers(Transform root)
+	{
+		UIRoot uiRoot = On<UIRoot>(root);
+		uiRoot.automatic = false;
+		uiRoot.manualHeight = 768;
+		On<AudioSource>(root);
+		On<UIAudioManager>(root);
+		On<RealDeltaTime>(root);
+		On<Localization>(root);
+		On<ViewPortRoot>(root).mainViewPortIndex = -1;
+		ScreenResolution screen = On<ScreenResolution>(root);
+		screen.fpsView = false;
+		screen.rootUI = uiRoot;
+		Transform cam = New(root, "camera");
+		On<Camera>(cam);
+		screen.cameraUI = On<UICamera>(cam);
+		return cam;
+	}
+
+	// GUIMainBase's pool and windows (dim, progress, confirm, message, prompt, file).
+	internal static void MainWindows(GUIMainBase main, Transform root)
+	{
+		main.poolRoot = New(root, "poolRoot");
+		main.dimWindow = Add<Window>(root, "dimWindow");
+		main.progressWindow = Add<UIProgressWindow>(root, "progressWindow");
+		main.confirmWindow = Buttons(Add<UIConfirmWindow>(root, "confirmWindow"), true, true);
+		main.messageWindow = Buttons(Add<UIConfirmWindow>(root, "messageWindow"), true, false);
+		main.promptWindow = Buttons(Add<UIPromptWindow>(root, "promptWindow"), true, true);
+		main.fileWindow = Buttons(Add<UIFileWindow>(root, "fileWindow"), true, true);
+	}
+
 	internal static void Finish(GameObject go, Transform cam, Action<Component> inspector = null)
 	{
 		for (int i = 0; i < _made.Count; ++i)

@@ -172,7 +172,7 @@ public class FirmwareTests
 			Assert.Equal((byte)file.Sum(b => b), image[file.Length]);
 
 			CoroutineBool connected = new CoroutineBool();
-			Await(run, PlatformPluginsManager.Instance.RequestConnectBluetooth("/dev/ttyUSB99", connected));
+			run.Await(PlatformPluginsManager.Instance.RequestConnectBluetooth("/dev/ttyUSB99", connected));
 			BluetoothBase line = PlatformPluginsManager.bluetooth;
 			line.SetBaudrate(Baudrate.BOOTLOADER);
 			Assert.Equal(1, Load(run, line, image.Take(file.Length).Concat(new[] { (byte)(image[file.Length] + 1) }).ToArray())); // "Fail"
@@ -189,26 +189,12 @@ public class FirmwareTests
 		line.DiscardInBuffer();
 		line.WriteSafe("\rL\r", false);
 		line.SetReadTimeout(3000);
-		Await(run, line.ReadToAsync(null, index, false, "Ready.."));
+		run.Await(line.ReadToAsync(null, index, false, "Ready.."));
 		Assert.Equal(0, index.data);
 		line.WriteSafe(image, image.Length, false);
-		Await(run, line.ReadToAsync(null, index, false, "Success", "Fail", "Error"));
+		run.Await(line.ReadToAsync(null, index, false, "Success", "Fail", "Error"));
 		line.SetReadTimeout(0);
 		return index.data;
 	}
 
-	static void Await(SceneRun run, IEnumerator routine)
-	{
-		bool done = false;
-		PlatformPluginsManager.Instance.StartCoroutine(Then(routine, () => done = true));
-		for (double until = Program.Now + 10; !done && Program.Now < until;)
-			run.Do("wait 0.01");
-		Assert.True(done);
-	}
-
-	static IEnumerator Then(IEnumerator routine, Action end)
-	{
-		yield return PlatformPluginsManager.Instance.StartCoroutine(routine);
-		end();
-	}
 }

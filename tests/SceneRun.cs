@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -40,6 +41,22 @@ public sealed class SceneRun : IDisposable
 		while (!(screen = Screen).Contains(text) && Program.Now < until)
 			Do("wait 0.05");
 		return screen;
+	}
+
+	// Runs a coroutine of the program's on PlatformPluginsManager, frame by frame, until it ends (10 s at most).
+	public void Await(IEnumerator routine)
+	{
+		bool done = false;
+		PlatformPluginsManager.Instance.StartCoroutine(Then(routine, () => done = true));
+		for (double until = Program.Now + 10; !done && Program.Now < until;)
+			Do("wait 0.01");
+		Assert.True(done);
+	}
+
+	static IEnumerator Then(IEnumerator routine, Action end)
+	{
+		yield return PlatformPluginsManager.Instance.StartCoroutine(routine);
+		end();
 	}
 
 	public string Screen { get { return Program.Screen(Root); } }

@@ -202,21 +202,6 @@ public class SerialTests
 	}
 
 	// The line under the packets: PlatformPluginsManager's transport, connected and driven by BluetoothBase's coroutines.
-	static void Await(SceneRun run, IEnumerator routine)
-	{
-		bool done = false;
-		PlatformPluginsManager.Instance.StartCoroutine(Then(routine, () => done = true));
-		for (double until = Program.Now + 10; !done && Program.Now < until;)
-			run.Do("wait 0.01");
-		Assert.True(done);
-	}
-
-	static IEnumerator Then(IEnumerator routine, Action end)
-	{
-		yield return PlatformPluginsManager.Instance.StartCoroutine(routine);
-		end();
-	}
-
 	// A ping, tried again after a timeout (as the search pings twice): the stand-in's thread may be late on a loaded machine.
 	static PingInfo Ping(SceneRun run, int id, out COMM_RESULT result, bool protocol1 = false, int tries = 3)
 	{
@@ -224,7 +209,7 @@ public class SerialTests
 		PingInfo ping = new PingInfo();
 		BluetoothBase line = PlatformPluginsManager.bluetooth;
 		for (int i = 0; i < tries && (i == 0 || comm.data == COMM_RESULT.RX_TIMEOUT); i++)
-			Await(run, protocol1 ? line.PingDxlAsyncOld(comm, id, ping, false) : line.PingDxlAsync(comm, id, ping, false));
+			run.Await(protocol1 ? line.PingDxlAsyncOld(comm, id, ping, false) : line.PingDxlAsync(comm, id, ping, false));
 		result = comm.data;
 		return ping;
 	}
@@ -233,7 +218,7 @@ public class SerialTests
 	{
 		SceneRun run = new SceneRun();
 		CoroutineBool succeed = new CoroutineBool();
-		Await(run, PlatformPluginsManager.Instance.RequestConnectBluetooth(link, succeed));
+		run.Await(PlatformPluginsManager.Instance.RequestConnectBluetooth(link, succeed));
 		Assert.True(succeed.data);
 		return run;
 	}
