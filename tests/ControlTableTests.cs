@@ -7,35 +7,14 @@ using Xunit;
 // in-process on its own links (/dev/ttyUSB95-97). Each test opens the table once (a search at 57600, or 1 Mbps too).
 public class ControlTableTests
 {
-	const string Dialog = "ManagerMain/managingWindow/dialogFrameWindow/";
 	const string T = "ManagerMain/managingWindow/controlTableWindow/";
+	const string Dialog = SceneRun.Dialog;
 	const string Tabs = T + "controlTabGroup/tabWindowList";
-	static readonly string Xml = BusProgram.FindXmlFolder();
-
-	static VirtualBus Bus(string link, params string[] devices)
-	{
-		VirtualBus bus = new VirtualBus(link, devices.Select(d => BusProgram.Parse(Xml, d)));
-		bus.Start();
-		return bus;
-	}
 
 	// From the start through Update & Test's search (57600 only, or with 1 Mbps) to the control table.
 	static SceneRun Open(string link, bool with1M = false)
 	{
-		SceneRun run = new SceneRun();
-		run.WaitFor("R+ Manager 2.0 Light supports");
-		run.Do("click ManagerMain/messageWindow/okButton", "click ManagerMain/homeWindow/allProductButton", "wait 0.1",
-			"dblclick ManagerMain/homeWindow/allProductWindow/productList#0", "wait 0.1", "click ManagerMain/messageWindow/okButton",
-			"click ManagerMain/managingWindow/functionButtons/managementButton", "wait 0.1", "click " + Dialog + "nextButton1");
-		run.WaitFor("portList#0/column1");
-		int row = run.Find(Dialog + "portWindow").GetComponent<DialogPortWindow>().portList.items.FindIndex(r => r.GetData<string>(1).EndsWith("\n" + link));
-		run.Do("click " + Dialog + "portWindow/portList#" + row, "click " + Dialog + "nextButton1");
-		run.WaitFor("/baudrateWindow]");
-		if (!with1M)
-			run.Do("click " + Dialog + "baudrateWindow/baudrateButtons3");
-		run.Do("click " + Dialog + "nextButton1");
-		run.WaitFor("Search complete.", 20);
-		run.Do("wait 0.2", "click " + Dialog + "nextButton1", "wait 0.3");
+		SceneRun run = SceneRun.OpenProduct(0, "managementButton").ToPort(link).Search(with1M).Do("wait 0.3");
 		run.Do("click " + Dialog + (run.Screen.Contains("Update Later") ? "nextButton2" : "nextButton1"));
 		run.WaitFor("controlItemList#0/column2");
 		return run;
@@ -74,7 +53,7 @@ public class ControlTableTests
 	[Fact]
 	public void OpenListsBaudRatesAllRowsAndIdsShowsLiveValuesAndClosesWhenTheDeviceIsGone()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB95", "XL430-W250:1:57600:2", "XL430-W250:2:57600:2", "XM430-W350:3:57600:2"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB95", "XL430-W250:1:57600:2", "XL430-W250:2:57600:2", "XM430-W350:3:57600:2"))
 		using (SceneRun run = Open("/dev/ttyUSB95"))
 		{
 			Assert.Equal("57,600 bps", Cell(run, "baudrateList", 0, ControlTableWindow.E.Id));
@@ -118,7 +97,7 @@ public class ControlTableTests
 	[Fact]
 	public void MultiByteValuesAndTheirSignsAreDecodedAsTheItemSays()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB96", "XL430-W250:1:57600:2"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB96", "XL430-W250:1:57600:2"))
 		using (SceneRun run = Open("/dev/ttyUSB96"))
 		{
 			Set(bus, 0, "Present Load", 0x10000 - 500);
@@ -136,7 +115,7 @@ public class ControlTableTests
 	[Fact]
 	public void WriteAnItemInItsOperationWindowTorqueOnRefusesEepromWritesAndMinMaxFollowTheReferencedItem()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB96", "XL430-W250:1:57600:2"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB96", "XL430-W250:1:57600:2"))
 		using (SceneRun run = Open("/dev/ttyUSB96"))
 		{
 			VirtualDevice device = bus.Devices[0];
@@ -191,7 +170,7 @@ public class ControlTableTests
 	[Fact]
 	public void EnterAndEscapeInAValueFieldSubmitOrCancelTheValueNotTheWindow()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB96", "XL430-W250:1:57600:2"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB96", "XL430-W250:1:57600:2"))
 		using (SceneRun run = Open("/dev/ttyUSB96"))
 		{
 			string op = Tabs + (int)UiType.IntOperation + "/";
@@ -210,7 +189,7 @@ public class ControlTableTests
 	[Fact]
 	public void BaudRateProtocolAndIdChangesMoveTheDeviceInTheListsFactoryResetAndRebootRestoreIt()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB97", "XL430-W250:1:57600:2"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB97", "XL430-W250:1:57600:2"))
 		using (SceneRun run = Open("/dev/ttyUSB97"))
 		{
 			VirtualDevice device = bus.Devices[0];
@@ -267,7 +246,7 @@ public class ControlTableTests
 	[Fact]
 	public void AllRowWritesEveryDeviceOfTheModelSearchAgainRebuildsTheListsAndTheSelectionWindowSwitchesTheItem()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB95", "XL430-W250:1:57600:2", "XL430-W250:2:57600:2", "XM430-W350:3:57600:2"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB95", "XL430-W250:1:57600:2", "XL430-W250:2:57600:2", "XM430-W350:3:57600:2"))
 		using (SceneRun run = Open("/dev/ttyUSB95"))
 		{
 			// "All": only the broadcastable items, no Reboot; a write goes to each XL430-W250

@@ -10,45 +10,12 @@ using Xunit;
 // links (/dev/ttyUSB98-99), and the rules they rest on.
 public class FirmwareTests
 {
-	const string Dialog = "ManagerMain/managingWindow/dialogFrameWindow/";
-	static readonly string Xml = BusProgram.FindXmlFolder();
-
-	static VirtualBus Bus(string link, params string[] devices)
-	{
-		VirtualBus bus = new VirtualBus(link, devices.Select(d => BusProgram.Parse(Xml, d)));
-		bus.Start();
-		return bus;
-	}
-
-	// From the start: opens the product (row of "All") and runs the function's button.
-	static SceneRun Start(int product, string button)
-	{
-		SceneRun run = new SceneRun();
-		run.WaitFor("R+ Manager 2.0 Light supports");
-		return run.Do("click ManagerMain/messageWindow/okButton", "click ManagerMain/homeWindow/allProductButton", "wait 0.1",
-			"dblclick ManagerMain/homeWindow/allProductWindow/productList#" + product, "wait 0.1", "click ManagerMain/messageWindow/okButton",
-			"click ManagerMain/managingWindow/functionButtons/" + button, "wait 0.1");
-	}
-
-	// Next, then at the port step the line's port picked and Next.
-	static SceneRun Connect(SceneRun run, string link)
-	{
-		run.Do("click " + Dialog + "nextButton1");
-		run.WaitFor("portList#0/column1");
-		int row = run.Find(Dialog + "portWindow").GetComponent<DialogPortWindow>().portList.items.FindIndex(r => r.GetData<string>(1).EndsWith("\n" + link));
-		return run.Do("click " + Dialog + "portWindow/portList#" + row, "click " + Dialog + "nextButton1");
-	}
+	const string Dialog = SceneRun.Dialog;
 
 	// Update & Test with "All" to the update step, searching 57600 bps (and 1 Mbps).
 	static SceneRun ToUpdate(string link, bool both = false)
 	{
-		SceneRun run = Connect(Start(0, "managementButton"), link);
-		run.WaitFor("/baudrateWindow]");
-		if (!both)
-			run.Do("click " + Dialog + "baudrateWindow/baudrateButtons3");
-		run.Do("click " + Dialog + "nextButton1");
-		run.WaitFor("Search complete.", 20);
-		run.Do("wait 0.2", "click " + Dialog + "nextButton1");
+		SceneRun run = SceneRun.OpenProduct(0, "managementButton").ToPort(link).Search(both);
 		run.WaitFor("A newer firmware is available");
 		return run;
 	}
@@ -56,7 +23,7 @@ public class FirmwareTests
 	[Fact]
 	public void UpdateNowEntersEachLoaderWritesTheImageAndRestoresBaudRateAndProtocol()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB98", "OpenCM9.04:200:57600:2:14", "XL430-W250:4:1000000:1:38", "XL-320:5:57600:2:21"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB98", "OpenCM9.04:200:57600:2:14", "XL430-W250:4:1000000:1:38", "XL-320:5:57600:2:21"))
 		using (SceneRun run = ToUpdate("/dev/ttyUSB98", true))
 		{
 			run.Do("click " + Dialog + "nextButton1");
@@ -75,7 +42,7 @@ public class FirmwareTests
 	[Fact]
 	public void ALoaderThatNeverAnswersFailsTheUpdateAndUpdateLaterGoesToTheTestStep()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB98", "XL-320:1:57600:2:21")) // above the minimum version: may wait
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB98", "XL-320:1:57600:2:21")) // above the minimum version: may wait
 		using (SceneRun run = ToUpdate("/dev/ttyUSB98"))
 		{
 			bus.Tamper = reply => reply.Length > 0 && reply[0] == 0xFF ? reply : new byte[0]; // packets answered, the loader's text lost
@@ -97,15 +64,15 @@ public class FirmwareTests
 	// Firmware Recovery of the product (row of "All"): its first caution, the port, its second caution while the loader is searched.
 	static SceneRun ToSecondCaution(int product, string link)
 	{
-		SceneRun run = Start(product, "recoveryButton").Do("click " + Dialog + "nextButton1", "wait 0.2", "click " + Dialog + "nextButton1", "wait 0.2");
+		SceneRun run = SceneRun.OpenProduct(product, "recoveryButton").Do("click " + Dialog + "nextButton1", "wait 0.2", "click " + Dialog + "nextButton1", "wait 0.2");
 		Assert.Contains("● Before recovering the controller (OpenCM9.04)", run.Screen);
-		return Connect(run, link);
+		return run.ToPort(link);
 	}
 
 	[Fact]
 	public void RecoveryFindsTheControllersLoaderShowsBothVersionsAndRestoresIt()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB98", "OpenCM9.04:200:57600:2:14:loader"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB98", "OpenCM9.04:200:57600:2:14:loader"))
 		using (SceneRun run = ToSecondCaution(1, "/dev/ttyUSB98"))
 		{
 			Assert.Contains("The boot loader was found.", run.WaitFor("The boot loader was found."));
@@ -124,7 +91,7 @@ public class FirmwareTests
 	[Fact]
 	public void RecoveryWithoutALoaderGoesBackAndALoaderOfAnotherNameIsRefused()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB98", "OpenCM9.04:200:57600:2"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB98", "OpenCM9.04:200:57600:2"))
 		using (SceneRun run = ToSecondCaution(1, "/dev/ttyUSB98"))
 		{
 			Assert.Contains("The boot loader was not found.", run.WaitFor("The boot loader was not found."));
@@ -145,7 +112,7 @@ public class FirmwareTests
 	[Fact]
 	public void SelfCheckAndCalibrationSayComingSoon()
 	{
-		using (SceneRun run = Start(1, "managementButton").Do("click " + Dialog + "cancelButton", "click ManagerMain/confirmWindow/okButton", "wait 0.3"))
+		using (SceneRun run = SceneRun.OpenProduct(1, "managementButton").Do("click " + Dialog + "cancelButton", "click ManagerMain/confirmWindow/okButton", "wait 0.3"))
 		{
 			ManagingWindow managing = run.Find("ManagerMain/managingWindow").GetComponent<ManagingWindow>();
 			// the program disables both buttons for every product (RepoisiteFunctionButton): their handlers run them
@@ -163,10 +130,10 @@ public class FirmwareTests
 	[Fact]
 	public void ImageCarriesItsByteSumAndALoaderRefusesAWrongOne()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB99", "OpenCM9.04:200:57600:2:14:loader"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB99", "OpenCM9.04:200:57600:2:14:loader"))
 		using (SceneRun run = new SceneRun())
 		{
-			byte[] file = File.ReadAllBytes(Path.Combine(Xml, "../ExternalBin/OpenCM9.04_v16.bin"));
+			byte[] file = File.ReadAllBytes(Path.Combine(ManagerDataBase.GetExternalBinPath(), "OpenCM9.04_v16.bin"));
 			byte[] image = ManagerDataBase.Instance.FindDescription("OpenCM9.04").LoadFirmwareWithBytesum();
 			Assert.Equal(file, image.Take(file.Length));
 			Assert.Equal((byte)file.Sum(b => b), image[file.Length]);

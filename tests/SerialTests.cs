@@ -10,42 +10,23 @@ using Xunit;
 // packet rules they rest on, against the device stand-in started in-process on its own links (/dev/ttyUSB91-93).
 public class SerialTests
 {
-	const string Dialog = "ManagerMain/managingWindow/dialogFrameWindow/";
+	const string Dialog = SceneRun.Dialog;
 	const string Baud = Dialog + "baudrateWindow/";
-	static readonly string Xml = BusProgram.FindXmlFolder();
-
-	static VirtualBus Bus(string link, params string[] devices)
-	{
-		VirtualBus bus = new VirtualBus(link, devices.Select(d => BusProgram.Parse(Xml, d)));
-		bus.Start();
-		return bus;
-	}
 
 	// From the start to the port step of Update & Test, with the product "All".
 	static SceneRun ToPortStep()
 	{
-		SceneRun run = new SceneRun();
-		run.WaitFor("R+ Manager 2.0 Light supports");
-		run.Do("click ManagerMain/messageWindow/okButton", "click ManagerMain/homeWindow/allProductButton", "wait 0.1",
-			"click ManagerMain/homeWindow/allProductWindow/productList#0", "wait 0.1", "dblclick ManagerMain/homeWindow/allProductWindow/productList#0",
-			"wait 0.1", "click ManagerMain/messageWindow/okButton", "click ManagerMain/managingWindow/functionButtons/managementButton", "wait 0.1",
-			"click " + Dialog + "nextButton1");
+		SceneRun run = SceneRun.OpenProduct(0, "managementButton").Do("click " + Dialog + "nextButton1");
 		run.WaitFor("portList#0/column1");
 		return run;
 	}
 
 	static DialogPortWindow Ports(SceneRun run) { return run.Find(Dialog + "portWindow").GetComponent<DialogPortWindow>(); }
 
-	static int Row(SceneRun run, string link)
-	{
-		List<UIItemBase> rows = Ports(run).portList.items;
-		return rows.FindIndex(r => r.GetData<string>(1).EndsWith("\n" + link));
-	}
-
 	// Picks the port's row and connects (Next): the baud rate step.
 	static void Connect(SceneRun run, string link)
 	{
-		run.Do("click " + Dialog + "portWindow/portList#" + Row(run, link), "click " + Dialog + "nextButton1");
+		run.Do("click " + Dialog + "portWindow/portList#" + run.PortRow(link), "click " + Dialog + "nextButton1");
 		Assert.Contains("The device is connected.", run.WaitFor("The device is connected."));
 		run.WaitFor("/baudrateWindow]");
 	}
@@ -55,15 +36,15 @@ public class SerialTests
 	[Fact]
 	public void PortStepListsTheLineWithItsKindAndRefreshFindsANewOne()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB91"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB91"))
 		using (SceneRun run = ToPortStep())
 		{
-			Assert.Equal("Serial Port\n/dev/ttyUSB91", Ports(run).portList.items[Row(run, "/dev/ttyUSB91")].GetData<string>(1));
-			Assert.Equal(-1, Row(run, "/dev/ttyUSB92"));
-			using (VirtualBus second = Bus("/dev/ttyUSB92"))
+			Assert.Equal("Serial Port\n/dev/ttyUSB91", Ports(run).portList.items[run.PortRow("/dev/ttyUSB91")].GetData<string>(1));
+			Assert.Equal(-1, run.PortRow("/dev/ttyUSB92"));
+			using (VirtualBus second = SceneRun.Bus("/dev/ttyUSB92"))
 			{
 				run.Do("click " + Dialog + "portWindow/refresh", "wait 0.3");
-				Assert.True(Row(run, "/dev/ttyUSB92") >= 0);
+				Assert.True(run.PortRow("/dev/ttyUSB92") >= 0);
 			}
 			// no port at all (what GetSerialPorts gives on a machine without one)
 			Ports(run).LoadPortList(new string[0]);
@@ -74,10 +55,10 @@ public class SerialTests
 	[Fact]
 	public void AutoSearchPicksThePortWhereADeviceAnswers()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB91", "XL430-W250:1:57600:2"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB91", "XL430-W250:1:57600:2"))
 		using (SceneRun run = ToPortStep())
 		{
-			int row = Row(run, "/dev/ttyUSB91");
+			int row = run.PortRow("/dev/ttyUSB91");
 			run.Do("click " + Dialog + "portWindow/portList#" + (row == 0 ? 1 : 0), "click " + Dialog + "portWindow/autoSearch");
 			Assert.Contains("A device was found.", run.WaitFor("A device was found.", 15));
 			Assert.Equal(row, Ports(run).portList.items.IndexOf(Ports(run).portList.PickedFirst));
@@ -88,8 +69,8 @@ public class SerialTests
 	[Fact]
 	public void ConnectOpensThePortSavesItAsRecentAndAPortGoneIsNotFound()
 	{
-		using (VirtualBus older = Bus("/dev/ttyUSB91"))
-		using (VirtualBus newer = Bus("/dev/ttyUSB92"))
+		using (VirtualBus older = SceneRun.Bus("/dev/ttyUSB91"))
+		using (VirtualBus newer = SceneRun.Bus("/dev/ttyUSB92"))
 		using (SceneRun run = ToPortStep())
 		{
 			Connect(run, "/dev/ttyUSB91");
@@ -98,7 +79,7 @@ public class SerialTests
 			Assert.True(PlatformPluginsManager.bluetooth.IsOpen());
 			Assert.Equal("/dev/ttyUSB91", Configuration.GetValue("recentDevice"));
 			run.Do("click " + Dialog + "prevButton", "wait 0.3");
-			Assert.Equal(0, Row(run, "/dev/ttyUSB91"));
+			Assert.Equal(0, run.PortRow("/dev/ttyUSB91"));
 			Assert.Equal("Recently_Device", Ports(run).portList.items[0].GetData<string>(0));
 
 			older.Dispose();
@@ -112,7 +93,7 @@ public class SerialTests
 	[Fact]
 	public void PrevAndCancellingTheDialogDisconnect()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB91"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB91"))
 		using (SceneRun run = ToPortStep())
 		{
 			Connect(run, "/dev/ttyUSB91");
@@ -136,7 +117,7 @@ public class SerialTests
 	[Fact]
 	public void BaudRateChoiceFollowsTheOptionsIsSavedAndRestoredAndRetryFindingNothingSaysSo()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB91", "XL430-W250:1:57600:2"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB91", "XL430-W250:1:57600:2"))
 		using (SceneRun run = ToPortStep())
 		{
 			Connect(run, "/dev/ttyUSB91");
@@ -167,7 +148,7 @@ public class SerialTests
 	[Fact]
 	public void SearchFindsEachDeviceAndListsTheOutdatedOnes()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB91", "OpenCM9.04:200:57600:2", "XL430-W250:1:57600:2:38", "XM430-W350:3:57600:2:44", "AX-12A:2:1000000:1:24"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB91", "OpenCM9.04:200:57600:2", "XL430-W250:1:57600:2:38", "XM430-W350:3:57600:2:44", "AX-12A:2:1000000:1:24"))
 		using (SceneRun run = ToPortStep())
 		{
 			Connect(run, "/dev/ttyUSB91");
@@ -190,7 +171,7 @@ public class SerialTests
 	[Fact]
 	public void SearchWithNothingOutdatedSaysUpToDate()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB91", "OpenCM9.04:200:57600:2"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB91", "OpenCM9.04:200:57600:2"))
 		using (SceneRun run = ToPortStep())
 		{
 			Connect(run, "/dev/ttyUSB91");
@@ -226,7 +207,7 @@ public class SerialTests
 	[Fact]
 	public void PingTimesOutWithoutAnswerAndFindsADeviceOnlyAtItsBaudRate()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB93", "XL430-W250:1:115200:2", "AX-12A:2:1000000:1"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB93", "XL430-W250:1:115200:2", "AX-12A:2:1000000:1"))
 		using (SceneRun run = Connected("/dev/ttyUSB93"))
 		{
 			COMM_RESULT result;
@@ -249,7 +230,7 @@ public class SerialTests
 	[Fact]
 	public void CorruptRepliesAndRepliesFromAnotherIdAreNotTakenForTheDevice()
 	{
-		using (VirtualBus bus = Bus("/dev/ttyUSB93", "XL430-W250:1:57600:2", "AX-12A:2:57600:1"))
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB93", "XL430-W250:1:57600:2", "AX-12A:2:57600:1"))
 		using (SceneRun run = Connected("/dev/ttyUSB93"))
 		{
 			COMM_RESULT result;
