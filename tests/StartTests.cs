@@ -9,17 +9,10 @@ public class StartTests
 {
 	const string Home = "ManagerMain/homeWindow/";
 
-	// A new process starts with no product open (the program keeps it in a static).
-	static SceneRun Start(bool keepPrefs = false)
-	{
-		Context.Menu.Product = null;
-		return new SceneRun(keepPrefs: keepPrefs);
-	}
-
 	[Fact]
 	public void StartShowsLoadingThenTheSupportedProductsAndPreselectsTheRecentOne()
 	{
-		using (SceneRun run = Start())
+		using (SceneRun run = new SceneRun())
 		{
 			Assert.Contains("Loading UI...", run.Do("wait 0.5").Screen);
 			string screen = run.WaitFor("R+ Manager 2.0 Light supports");
@@ -28,7 +21,7 @@ public class StartTests
 			Assert.DoesNotContain("descriptionViewer/label:", screen);
 			run.Do("click ManagerMain/messageWindow/okButton", "click " + Home + "allProductButton", "wait 0.2", "dblclick " + Home + "allProductWindow/productList#5");
 		}
-		using (SceneRun run = Start(keepPrefs: true))
+		using (SceneRun run = new SceneRun(keepPrefs: true))
 		{
 			string screen = run.WaitFor("R+ Manager 2.0 Light supports");
 			Assert.Contains("[" + Home + "allProductWindow]", screen);
@@ -39,7 +32,7 @@ public class StartTests
 	[Fact]
 	public void EachHomeTabShowsThePickAndOpensTheProduct()
 	{
-		using (SceneRun run = Start())
+		using (SceneRun run = new SceneRun())
 		{
 			run.WaitFor("R+ Manager 2.0 Light supports");
 			run.Do("click ManagerMain/messageWindow/okButton");
@@ -69,7 +62,7 @@ public class StartTests
 	[Fact]
 	public void FirmwareInformationShowsTheReleaseNotesAndGoesOnWithNothingPicked()
 	{
-		using (SceneRun run = Start())
+		using (SceneRun run = new SceneRun())
 		{
 			run.WaitFor("R+ Manager 2.0 Light supports");
 			// nothing picked: the handler's exception is logged (as Unity does) and nothing opens
@@ -94,7 +87,7 @@ public class StartTests
 	public void HotkeysToggleHidesAndShowsTheShortcutLabelsAndIsKept()
 	{
 		const string shortcut = "mainTab/tabList0/shortcut: F1";
-		using (SceneRun run = Start())
+		using (SceneRun run = new SceneRun())
 		{
 			run.Do("wait 0.1");
 			Assert.Contains(shortcut, run.Screen);
@@ -102,7 +95,7 @@ public class StartTests
 			Assert.DoesNotContain(shortcut, run.Screen);
 			Assert.Equal("False", Configuration.GetValue("hotkeys"));
 		}
-		using (SceneRun run = Start(keepPrefs: true))
+		using (SceneRun run = new SceneRun(keepPrefs: true))
 		{
 			Assert.DoesNotContain(shortcut, run.Do("wait 0.1").Screen);
 			run.Do("click " + Home + "settingButton", "click " + Home + "settingWindow/hotkeys");
@@ -116,7 +109,7 @@ public class StartTests
 	{
 		TextWriter console = Console.Out;
 		StringWriter output = new StringWriter();
-		using (SceneRun run = Start())
+		using (SceneRun run = new SceneRun())
 		{
 			run.Do("click " + Home + "aboutButton");
 			try
@@ -133,7 +126,7 @@ public class StartTests
 	[Fact]
 	public void QuitAsksThenCancelKeepsAndOkEnds()
 	{
-		using (SceneRun run = Start())
+		using (SceneRun run = new SceneRun())
 		{
 			string screen = run.Do("quit").Screen;
 			Assert.Contains("[ManagerMain/confirmWindow]", screen);

@@ -42,12 +42,6 @@ public class UILocalize : CachedComponentBase
 		mLanguage = loc.currentLanguageCode;
 	}
 
-	public void ResetKey()
-	{
-		key = string.Empty;
-		mLanguage = string.Empty;
-	}
-
 	// The label shows a text that was not localized here: a UILocalize without key takes it as its key.
 	protected virtual void _ChangeKey(string text)
 	{

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public bool orthographic;
 		public int cullingMask = -1;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public Color backgroundColor;
 
 		public static Camera main
 		{
@@ -128,7 +127,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material sharedMaterial;
-		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -176,10 +174,6 @@ namespace UnityEngine
 			if (_pixels == null) _pixels = new Color[_width * _height];
 			_pixels[y * _width + x] = color;
 		}
-		public Color GetPixel(int x, int y)
-		{
-			return _pixels == null ? Color.clear : _pixels[Mathf.Clamp(y, 0, _height - 1) * _width + Mathf.Clamp(x, 0, _width - 1)];
-		}
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 
@@ -212,7 +206,6 @@ namespace UnityEngine
 	{
 		public delegate void FontTextureRebuildCallback();
 		public FontTextureRebuildCallback textureRebuildCallback { get; set; }
-		public Material material { get; set; }
 		public Font() { }
 		public Font(string name) { this.name = name; }
 		public void RequestCharactersInTexture(string characters) { }

@@ -52,7 +52,6 @@ namespace UnityEngine
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 	public enum FocusType { Keyboard = 1, Passive = 2 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
@@ -77,6 +76,5 @@ namespace UnityEngine.Assertions
 {
 	public static class Assert
 	{
-		public static void IsTrue(bool condition, string message = null) { if (!condition) Debug.LogError("Assertion failed. " + message); }
 	}
 }

@@ -10,9 +10,7 @@
 // Reset() empties the scene (OnDisable, OnDestroy for every object) so a test can build a scene again in the same process.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -33,10 +31,6 @@ namespace UnityEngine
 		}
 		/// <summary>Application.dataPath (default: the src/Assets folder above the current directory).</summary>
 		public static string DataPath { get { return Application.dataPath; } set { Application._dataPath = value; } }
-		/// <summary>Application.persistentDataPath (default: ~/.config/unity3d/ROBOTIS/R+ Manager 2.0 Light).</summary>
-		public static string PersistentDataPath { get { return Application.persistentDataPath; } set { Application._persistentDataPath = value; } }
-		/// <summary>If set, receives Debug output (level "Log", "Warning", "Error", "Exception"; message) instead of the console.</summary>
-		public static Action<string, string> LogHandler { get; set; }
 
 		public static void KeyDown(KeyCode key) { _queue.Add(new Queued { kind = 0, key = key }); }
 		public static void KeyUp(KeyCode key) { _queue.Add(new Queued { kind = 1, key = key }); }
@@ -53,23 +47,9 @@ namespace UnityEngine
 			get { return Engine.objects.FindAll(g => !g._destroyed && g.transform._parent == null).ToArray(); }
 		}
 
-		/// <summary>The GameObject at "Root/child/grandchild" (active or not), or null.</summary>
-		public static GameObject Find(string path)
-		{
-			string[] parts = path.Split(new[] { '/' }, 2);
-			foreach (GameObject root in AllRootObjects)
-			{
-				if (root.name != parts[0]) continue;
-				Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-				if (t != null) return t.gameObject;
-			}
-			return null;
-		}
-
 		public static void Frame(float deltaTime)
 		{
 			Time._frameCount++;
-			Time._unscaledDeltaTime = deltaTime;
 			Time._deltaTime = deltaTime * Time.timeScale;
 			Time._time += Time._deltaTime;
 			List<Event> events = TakeInput();
@@ -92,21 +72,6 @@ namespace UnityEngine
 			Input._scroll = 0;
 		}
 
-		/// <summary>Runs frames in real time (at Application.targetFrameRate, else 60 a second) while keepGoing() and no quit.</summary>
-		public static void Run(Func<bool> keepGoing)
-		{
-			var clock = Stopwatch.StartNew();
-			double last = 0;
-			while (keepGoing() && !QuitRequested)
-			{
-				double now = clock.Elapsed.TotalSeconds;
-				Frame((float)(now - last));
-				last = now;
-				double wait = 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60) - (clock.Elapsed.TotalSeconds - now);
-				if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
-			}
-		}
-
 		public static void Reset()
 		{
 			foreach (GameObject go in AllRootObjects) Engine.DestroyNow(go);
@@ -121,7 +86,7 @@ namespace UnityEngine
 			Input.mousePosition = Vector3.zero;
 			QuitRequested = false;
 			Time._frameCount = 0;
-			Time._time = Time._deltaTime = Time._unscaledDeltaTime = 0;
+			Time._time = Time._deltaTime = 0;
 			GUIUtility.Reset();
 			Event.current = null;
 		}
@@ -219,7 +184,6 @@ namespace UnityEngine
 		internal static void WriteLog(string level, object message)
 		{
 			string text = message == null ? "Null" : message.ToString();
-			if (LogHandler != null) { LogHandler(level, text); return; }
 			TextWriter w = level == "Log" || level == "Warning" ? Console.Out : Console.Error;
 			w.WriteLine("[" + level + "] " + text);
 		}

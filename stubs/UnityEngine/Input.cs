@@ -5,9 +5,7 @@ namespace UnityEngine
 {
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public TouchPhase phase { get; set; }
 	}
 
 	public static class Input
@@ -28,10 +26,8 @@ namespace UnityEngine
 		public static string inputString { get { return _inputString; } }
 		public static Vector3 mousePosition { get; internal set; }
 		public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? _scroll : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
 		public static int touchCount { get { return 0; } }
-		public static bool multiTouchEnabled { get; set; }
 		public static Touch GetTouch(int index) { return new Touch(); }
 
 		public static string compositionString { get { return string.Empty; } }

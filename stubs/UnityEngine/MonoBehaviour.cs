@@ -19,9 +19,6 @@ namespace UnityEngine
 			foreach (Coroutine c in Engine.coroutines.ToArray()) if (c.owner == this && c.routine == routine) Engine.Stop(c);
 		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.Stop(routine); }
-		public void StopAllCoroutines() { Engine.StopAll(this); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }
@@ -46,9 +43,6 @@ namespace UnityEngine
 
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool isDone { get { return true; } }
 		public float progress { get { return 1f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; }
 	}
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate { get; set; }
-		public static bool runInBackground { get; set; }
 
 		public static void OpenURL(string url) { Console.Out.WriteLine("OpenURL: " + url); }
 		public static AsyncOperation LoadLevelAsync(int index) { return new AsyncOperation(); }
@@ -54,13 +53,12 @@ namespace UnityEngine
 	public static class Time
 	{
 		static readonly Stopwatch _clock = Stopwatch.StartNew();
-		internal static float _time, _deltaTime, _unscaledDeltaTime;
+		internal static float _time, _deltaTime;
 		internal static int _frameCount;
 		static Time() { timeScale = 1f; }
 
 		public static float time { get { return _time; } }
 		public static float deltaTime { get { return _deltaTime; } }
-		public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
 		public static float timeScale { get; set; }
 		public static int frameCount { get { return _frameCount; } }
 		public static float realtimeSinceStartup { get { return (float)_clock.Elapsed.TotalSeconds; } }
@@ -76,9 +74,6 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Host.WriteLog("Exception", exception); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 	}
 
 	// Kept as lines "key=value" (both URI-escaped) in Host.PlayerPrefsPath; loaded on first use, written by Save().
@@ -111,7 +106,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) { string v; return Prefs.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetString(string key, string value) { Prefs[key] = value ?? string.Empty; _changed = true; }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { _changed |= Prefs.Remove(key); }
 		public static void Save()
 		{
 			var sb = new StringBuilder();
@@ -192,7 +186,6 @@ namespace UnityEngine
 		}
 		public string url { get; private set; }
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
 		public float progress { get { return 1f; } }
 		public byte[] bytes { get { return _bytes ?? new byte[0]; } }
 		public string text { get { return TextAsset.Decode(bytes); } }

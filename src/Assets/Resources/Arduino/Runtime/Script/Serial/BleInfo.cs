@@ -1,13 +1,11 @@
 // A Bluetooth LE peripheral found by a scan; ToString gives the port list's "name\naddress" row.
 public class BleInfo
 {
-    public string uuid;
     public string name;
     public string address;
 
     public BleInfo(string uuid, string name, string address)
     {
-        this.uuid = uuid;
         this.name = name;
         this.address = address;
     }
