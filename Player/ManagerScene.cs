@@ -106,6 +106,9 @@ public static class ManagerScene
 		managing.dialogFrameWindow = Buttons(Add<DialogRootWindow>(managing, "dialogFrameWindow"), false, true);
 		managing.controlTableWindow = managing.dialogFrameWindow.controlTableWindow = Buttons(Add<ControlTableWindow>(managing, "controlTableWindow"), false, true);
 		plugins.portWindow = managing.dialogFrameWindow.portWindow = Add<DialogPortWindow>(managing.dialogFrameWindow, "portWindow");
+		DialogMessageWindow message = managing.dialogFrameWindow.messageWindow = Add<DialogMessageWindow>(managing.dialogFrameWindow, "messageWindow");
+		message.noticeGroup = New(message.transform, "noticeGroup").gameObject;
+		message.noticeLabel = Add<UILabel>(message.noticeGroup.transform, "noticeLabel"); // the notice blinks with its group
 		ControlTableWindow table = managing.controlTableWindow;
 		table.colorEEPROM = new Color(1f, 0.6f, 0.2f, 1f);
 		table.colorRAM = new Color(0.2f, 0.6f, 1f, 1f);

@@ -63,7 +63,8 @@ public static class PartsCommands
 		return i < w.Length && float.TryParse(w[i], NumberStyles.Float, C, out f) ? f : 0f;
 	}
 
-	// The first public method of that name and argument count on the object's components, the arguments converted to its parameters.
+	// The first public method of that name and argument count on the object's components, the arguments converted to its parameters
+	// (a params parameter takes the remaining words).
 	static void Call(GameObject target, string[] w)
 	{
 		int count = w.Length - 3;
@@ -74,13 +75,28 @@ public static class PartsCommands
 			foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
 			{
 				ParameterInfo[] ps = m.GetParameters();
-				if (m.Name != w[2] || ps.Length < count || (ps.Length > count && !ps[count].IsOptional))
+				bool rest = ps.Length > 0 && ps[ps.Length - 1].IsDefined(typeof(ParamArrayAttribute), false);
+				int fixedCount = rest ? ps.Length - 1 : ps.Length;
+				if (m.Name != w[2] || (count > fixedCount && !rest) || (count < fixedCount && !ps[count].IsOptional))
 					continue;
 				object[] args = new object[ps.Length];
-				for (int i = 0; i < ps.Length; ++i)
+				try
 				{
-					Type t = ps[i].ParameterType;
-					args[i] = i >= count ? ps[i].DefaultValue : t.IsEnum ? Enum.Parse(t, w[3 + i], true) : Convert.ChangeType(w[3 + i], t, C);
+					for (int i = 0; i < fixedCount; ++i)
+						args[i] = i >= count ? ps[i].DefaultValue : Word(w[3 + i], ps[i].ParameterType);
+					if (rest)
+					{
+						Type e = ps[fixedCount].ParameterType.GetElementType();
+						Array more = Array.CreateInstance(e, Math.Max(count - fixedCount, 0));
+						for (int i = 0; i < more.Length; ++i)
+							more.SetValue(Word(w[3 + fixedCount + i], e), i);
+						args[fixedCount] = more;
+					}
+				}
+				catch (Exception) // a word that does not convert
+				{
+					Console.WriteLine("! bad argument");
+					return;
 				}
 				try
 				{
@@ -93,6 +109,11 @@ public static class PartsCommands
 			}
 		}
 		Console.WriteLine("! no method " + (w.Length > 2 ? w[2] : string.Empty) + " with " + Math.Max(count, 0) + " arguments");
+	}
+
+	static object Word(string word, Type t)
+	{
+		return t.IsEnum ? Enum.Parse(t, word, true) : Convert.ChangeType(word, t, C);
 	}
 
 	// The object's state and its components' (what a renderer would draw from).

@@ -18,7 +18,7 @@ public class ControlsTests
 	static string Text(SceneRun run, string path) { return run.Find(path).GetComponent<UILabel>().text; }
 
 	[Fact]
-	public void ListsPickCopyPasteDragSortAndFollow()
+	public void ListsPickDragSortAndFollow()
 	{
 		using (SceneRun run = Run("lists"))
 		{
@@ -26,23 +26,10 @@ public class ControlsTests
 			UIList3 master = run.Find(L + "list").GetComponent<UIList3>();
 			run.Do("click " + L + "slaveList#3");
 			Assert.Equal(new[] { 3 }, master.PickedIndexes.ToArray());
-			run.Do("click " + L + "list#1", "hold LeftShift", "click " + L + "list#3", "release LeftShift", "hold LeftControl", "click " + L + "list#0",
-				"release LeftControl", "rclick " + L + "list#2", "key DownArrow");
+			run.Do("rclick " + L + "list#2", "key DownArrow");
 			Assert.Contains("list#3/column0: 3 (picked 2)", run.Screen);
 			run.Do("key LeftControl+A");
-			Assert.Equal(50, run.Find(L + "list").GetComponent<UIList3>().PickedItems.Count);
-
-			// copied rows pasted after the pick, twice; undo and redo
-			UICommonButton undo = run.Find(L + "undoButton").GetComponent<UICommonButton>(), redo = run.Find(L + "redoButton").GetComponent<UICommonButton>();
-			run.Do("click " + L + "insertList#1", "hold LeftShift", "click " + L + "insertList#2", "release LeftShift", "key LeftControl+C",
-				"click " + L + "insertList#0", "key LeftControl+V", "click " + L + "insertList#0", "key LeftControl+V", "wait 0.2");
-			Assert.Contains("insertList#2/column0: 2 (picked)", run.Screen);
-			Assert.Contains("insertList#3/column0: 1\n", run.Screen);
-			Assert.True(undo.IsEnabled && !redo.IsEnabled);
-			run.Do("key LeftControl+Z");
-			Assert.True(!undo.IsEnabled && redo.IsEnabled);
-			run.Do("hold LeftControl", "hold LeftShift", "key Z", "release LeftShift", "release LeftControl");
-			Assert.True(undo.IsEnabled && !redo.IsEnabled);
+			Assert.Equal(50, master.PickedItems.Count);
 
 			// drag a row below two others; sort by the first column; the slave's scroll goes to its master
 			run.Do("drag " + L + "insertList#0 0 -75", "wait 0.2");
@@ -89,6 +76,9 @@ public class ControlsTests
 			// the prompt's single-line editor: Return is the OK button
 			run.Do("click Controls/tabs/dialogsTab", "click " + D + "promptButton", "type Controls/promptWindow/textEditor Bob", "key Return");
 			Assert.Contains("column2: prompt Bob", run.Do("wait 0.2").Screen);
+			// the keyboard focus went with the prompt's editor: keys typed into another field stay out of the log's text area
+			run.Do("click Controls/tabs/inputTab", "type Controls/inputWindow/input xyz", "wait 0.1");
+			Assert.DoesNotContain("xyz", Log(run));
 		}
 	}
 
@@ -161,39 +151,12 @@ public class ControlsTests
 	}
 
 	[Fact]
-	public void SlidersAndTheValueController()
-	{
-		using (SceneRun run = Run("values"))
-		{
-			run.Do("click " + V + "plus90Button");
-			Assert.Equal("768", Text(run, V + "angleSlider/_subValue"));
-			// selecting the typed value and leaving it keeps the angle (its label has the unit)
-			run.Do("click " + V + "angleSlider/numericInput", "key Return");
-			Assert.Equal("768", Text(run, V + "angleSlider/_subValue"));
-			run.Do("click " + V + "minus90Button", "click " + V + "angleSlider/numericInput", "key Escape");
-			Assert.Equal("-90.00 (degrees)", Text(run, V + "angleSlider/numericInput/label"));
-			run.Do("click " + V + "centerButton", "click " + V + "bitsButton", "click " + V + "maxButton");
-			Assert.Equal("1023", Text(run, V + "angleSlider/numericInput/label"));
-			run.Do("click " + V + "minButton");
-			Assert.Equal("-180.00 (degrees)", Text(run, V + "angleSlider/_subValue"));
-
-			run.Do("scroll " + V + "sliderRound 0.5");
-			Assert.NotEqual(string.Empty, Text(run, V + "sliderRound/numericInput/label"));
-
-			const string C = V + "valueController/_input/label";
-			run.Do("click " + V + "increaseButton", "scroll " + V + "valueController 0.1", "wait 0.1");
-			Assert.Equal("51.0mm", Text(run, C));
-			run.Do("type " + V + "valueController/_input 7", "key Escape", "wait 0.1");
-			Assert.Equal("51.0mm", Text(run, C));
-		}
-	}
-
-	[Fact]
-	public void TabsButtonsLocalButtonsAndTooltip()
+	public void TabsButtonsLocalButtonsTooltipAndLoggers()
 	{
 		using (SceneRun run = Run("buttons"))
 		{
 			Assert.False(run.Find("Controls/listsWindow").GetComponent<Window>().IsOpened);
+			Assert.Contains("logger/list#2/column0: ASSERT", run.Screen); // the logger's demo lines
 			run.Do("click " + B + "foldUpTabs/foldTab1");
 			Assert.Contains("titleText: Folding part 2", run.Screen);
 			Assert.Contains("titleText: Page 2", run.Screen);
@@ -204,18 +167,9 @@ public class ControlsTests
 			run.Do("click " + B + "pressLocalButton", "hover " + B + "tooltipButton", "wait 1.1");
 			Assert.Contains("select Selected1\nselect Selected2\ntoggle on\nroot pressed\nroot clicked", Log(run));
 			Assert.Contains("(tooltip) A tooltip", run.Screen);
-		}
-	}
-
-	[Fact]
-	public void LoggersShowTheDemoListsAndEvents()
-	{
-		using (SceneRun run = Run("buttons"))
-		{
-			Assert.Contains("logger/list#2/column0: ASSERT", run.Screen);
-			run.Do("click " + B + "toggleButton", "wait 0.2");
+			// the loggers show the events
 			Assert.Contains("column2: toggle on", run.Screen);
-			Assert.Contains("logger2: toggle on", run.Screen);
+			Assert.Contains("logger2: select Selected1", run.Screen);
 		}
 	}
 
@@ -238,7 +192,7 @@ public class ControlsTests
 	}
 
 	[Fact]
-	public void CopiedRowsKeepTheirFormatAndTypesAndAnotherFormatIsRefused()
+	public void CopiedRowsKeepTheirFormatAndTypesUndoRedoAndAnotherFormatIsRefused()
 	{
 		using (SceneRun run = Run("lists"))
 		{
@@ -246,15 +200,21 @@ public class ControlsTests
 			string copied = ClipboardHelper.GetText();
 			Assert.StartsWith("insertList\nSystem.Int32(@)4\nSystem.String(@)", copied);
 			Assert.EndsWith("\n(@)\n\n", copied);
-			run.Do("click " + L + "insertList#0", "key LeftControl+V", "wait 0.2");
+			run.Do("click " + L + "insertList#0", "key LeftControl+V", "click " + L + "insertList#0", "key LeftControl+V", "wait 0.2");
 			UIList3 list = run.Find(L + "insertList").GetComponent<UIList3>();
 			Assert.Equal(4, list.items[1].GetData<int>(0));
 			Assert.Null(list.items[1].GetData<object>(3));
+			UICommonButton undo = run.Find(L + "undoButton").GetComponent<UICommonButton>(), redo = run.Find(L + "redoButton").GetComponent<UICommonButton>();
+			Assert.True(undo.IsEnabled && !redo.IsEnabled);
+			run.Do("key LeftControl+Z");
+			Assert.True(!undo.IsEnabled && redo.IsEnabled);
+			run.Do("hold LeftControl", "hold LeftShift", "key Z", "release LeftShift", "release LeftControl");
+			Assert.True(undo.IsEnabled && !redo.IsEnabled);
 
 			ClipboardHelper.SetText("other\nSystem.Int32(@)1\n\n");
 			run.Do("key LeftControl+V", "wait 0.1");
 			Assert.Contains("The copied data does not match this list.", run.Screen);
-			Assert.Equal(51, list.ItemCount);
+			Assert.Equal(52, list.ItemCount);
 		}
 	}
 
@@ -287,32 +247,53 @@ public class ControlsTests
 	}
 
 	[Fact]
-	public void AngleAndBitsConvertAndLimit()
+	public void AngleSliderConvertsLimitsAndShowsTheUnitItIsSetTo()
 	{
 		using (SceneRun run = Run("values"))
 		{
-			const string N = V + "angleSlider/numericInput";
+			const string N = V + "angleSlider/numericInput", S = V + "angleSlider/_subValue";
+			run.Do("click " + V + "plus90Button");
+			Assert.Equal("768", Text(run, S));
+			// selecting the typed value and leaving it keeps the angle (its label has the unit); Escape drops what was typed
+			run.Do("click " + N, "key Return");
+			Assert.Equal("768", Text(run, S));
+			run.Do("type " + N + " 45", "key Escape");
+			Assert.Equal("90.00 (degrees)", Text(run, N + "/label"));
 			run.Do("type " + N + " 45", "key Return");
-			Assert.Equal("640", Text(run, V + "angleSlider/_subValue"));
+			Assert.Equal("640", Text(run, S));
 			run.Do("type " + N + " 200", "key Return");
 			Assert.Equal("-160.00 (degrees)", Text(run, N + "/label"));
 			run.Do("type " + N + " 180", "key Return");
 			Assert.Equal("179.65 (degrees)", Text(run, N + "/label"));
-			Assert.Equal("1023", Text(run, V + "angleSlider/_subValue"));
+			Assert.Equal("1023", Text(run, S));
 			run.Do("click " + V + "bitsButton", "type " + N + " 2000", "key Return");
 			Assert.Equal("1023", Text(run, N + "/label"));
+			run.Do("click " + V + "minButton");
+			Assert.Equal("-180.00 (degrees)", Text(run, S));
 			run.Do("type " + N + " 512", "key Return");
-			Assert.Equal("0.00 (degrees)", Text(run, V + "angleSlider/_subValue"));
+			Assert.Equal("0.00 (degrees)", Text(run, S));
+			// back to degrees: the field shows degrees, and leaving it keeps the angle
+			run.Do("click " + V + "bitsButton");
+			Assert.Equal("0.00 (degrees)", Text(run, N + "/label"));
+			run.Do("click " + N, "key Return");
+			Assert.Equal("512", Text(run, S));
+
+			run.Do("scroll " + V + "sliderRound 0.5");
+			Assert.NotEqual(string.Empty, Text(run, V + "sliderRound/numericInput/label"));
 		}
 	}
 
 	[Fact]
-	public void ValueControllerRoundsToItsFormatAndClampsToItsRange()
+	public void ValueControllerRoundsToItsFormatClampsToItsRangeAndCancels()
 	{
 		using (SceneRun run = Run("values"))
 		{
 			const string I = V + "valueController/_input";
 			UIValueController.ControlValue value = run.Find(V + "valueController").GetComponent<UIValueController>().CtrlValue;
+			run.Do("click " + V + "increaseButton", "scroll " + V + "valueController 0.1", "wait 0.1");
+			Assert.Equal("51.0mm", Text(run, I + "/label"));
+			run.Do("type " + I + " 7", "key Escape", "wait 0.1");
+			Assert.Equal("51.0mm", Text(run, I + "/label"));
 			run.Do("type " + I + " 12.36", "key Return", "wait 0.1");
 			Assert.Equal(12.4, value.Value);
 			Assert.Equal("12.4mm", Text(run, I + "/label"));

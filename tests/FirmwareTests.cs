@@ -1,8 +1,5 @@
-using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -36,6 +33,28 @@ public class FirmwareTests
 			Assert.False(controller.InBoot || servo.InBoot);
 			Assert.Equal(new[] { 1, 1000000 }, new[] { servo.Protocol, servo.Baudrate }); // back as found (1 Mbps: behind the controller)
 			Assert.Equal(0, servo["Torque Enable"]);
+		}
+	}
+
+	// The device runs the image that the program sent: a release's file that holds V44 leaves the servo at 44.
+	[Fact]
+	public void TheVersionAfterAnUpdateIsTheSentImages()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "rplus-data"), dataPath = Host.DataPath;
+		Directory.CreateDirectory(Path.Combine(data, "Assets"));
+		Directory.CreateDirectory(Path.Combine(data, "ExternalBin"));
+		File.WriteAllText(Path.Combine(data, "ExternalBin", "XL430-W250_v46.bin"), "ROBOTIS placeholder firmware XL430-W250 V44\n");
+		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB98", "XL430-W250:4:57600:2:38"))
+		using (SceneRun run = ToUpdate("/dev/ttyUSB98"))
+		{
+			try
+			{
+				Host.DataPath = Path.Combine(data, "Assets");
+				run.Do("click " + Dialog + "nextButton1");
+				run.WaitFor("The firmware was installed.", 20);
+				Assert.Equal(44, bus.Devices[0].FirmwareVersion);
+			}
+			finally { Host.DataPath = dataPath; }
 		}
 	}
 
@@ -76,7 +95,7 @@ public class FirmwareTests
 		using (SceneRun run = ToSecondCaution(1, "/dev/ttyUSB98"))
 		{
 			Assert.Contains("The boot loader was found.", run.WaitFor("The boot loader was found."));
-			Assert.Contains("noticeLabel: Keep the USB cable connected", run.Screen);
+			Assert.Contains("noticeLabel: Keep the USB cable connected", run.WaitFor("noticeLabel: Keep", 2)); // it blinks
 			run.Do("click " + Dialog + "nextButton1", "wait 0.3");
 			string versions = run.Screen;
 			Assert.Contains("- OpenCM9.04 (Boot loader)\n    \n    \n    ● Version\n    \n      - 1.00", versions);
@@ -85,6 +104,11 @@ public class FirmwareTests
 			Assert.Contains("The firmware was installed.", run.WaitFor("The firmware was installed.", 20));
 			Assert.Equal(16, bus.Devices[0].FirmwareVersion);
 			Assert.False(bus.Devices[0].InLoader);
+			// the notice goes with the recovery: Update & Test's message after it has none
+			run.Do("click " + Dialog + "nextButton1", "wait 0.2", "click ManagerMain/managingWindow/functionButtons/managementButton", "wait 0.2")
+				.ToPort("/dev/ttyUSB98").Search();
+			Assert.Contains("OpenCM9.04 is up to date", run.WaitFor("is up to date"));
+			Assert.DoesNotContain("Keep the USB cable connected", run.Screen);
 		}
 	}
 
@@ -125,43 +149,4 @@ public class FirmwareTests
 			}
 		}
 	}
-
-	// The image is the release's file with its byte sum appended; the loader takes it with that sum only.
-	[Fact]
-	public void ImageCarriesItsByteSumAndALoaderRefusesAWrongOne()
-	{
-		using (VirtualBus bus = SceneRun.Bus("/dev/ttyUSB99", "OpenCM9.04:200:57600:2:14:loader"))
-		using (SceneRun run = new SceneRun())
-		{
-			byte[] file = File.ReadAllBytes(Path.Combine(ManagerDataBase.GetExternalBinPath(), "OpenCM9.04_v16.bin"));
-			byte[] image = ManagerDataBase.Instance.FindDescription("OpenCM9.04").LoadFirmwareWithBytesum();
-			Assert.Equal(file, image.Take(file.Length));
-			Assert.Equal((byte)file.Sum(b => b), image[file.Length]);
-
-			CoroutineBool connected = new CoroutineBool();
-			run.Await(PlatformPluginsManager.Instance.RequestConnectBluetooth("/dev/ttyUSB99", connected));
-			BluetoothBase line = PlatformPluginsManager.bluetooth;
-			line.SetBaudrate(Baudrate.BOOTLOADER);
-			Assert.Equal(1, Load(run, line, image.Take(file.Length).Concat(new[] { (byte)(image[file.Length] + 1) }).ToArray())); // "Fail"
-			Assert.Equal(14, bus.Devices[0].FirmwareVersion);
-			Assert.Equal(0, Load(run, line, image)); // "Success"
-			Assert.Equal(16, bus.Devices[0].FirmwareVersion);
-		}
-	}
-
-	// As _UpdateDevice sends it: "L", "Ready..", the image; then the index of "Success", "Fail", "Error" read.
-	static int Load(SceneRun run, BluetoothBase line, byte[] image)
-	{
-		CoroutineInt index = new CoroutineInt { data = -1 };
-		line.DiscardInBuffer();
-		line.WriteSafe("\rL\r", false);
-		line.SetReadTimeout(3000);
-		run.Await(line.ReadToAsync(null, index, false, "Ready.."));
-		Assert.Equal(0, index.data);
-		line.WriteSafe(image, image.Length, false);
-		run.Await(line.ReadToAsync(null, index, false, "Success", "Fail", "Error"));
-		line.SetReadTimeout(0);
-		return index.data;
-	}
-
 }

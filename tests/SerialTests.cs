@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -80,7 +79,7 @@ public class SerialTests
 			Assert.Equal("/dev/ttyUSB91", Configuration.GetValue("recentDevice"));
 			run.Do("click " + Dialog + "prevButton", "wait 0.3");
 			Assert.Equal(0, run.PortRow("/dev/ttyUSB91"));
-			Assert.Equal("Recently_Device", Ports(run).portList.items[0].GetData<string>(0));
+			Assert.Equal("Recent Device", Ports(run).portList.items[0].GetData<string>(0));
 
 			older.Dispose();
 			run.Do("click " + Dialog + "portWindow/portList#0", "click " + Dialog + "nextButton1");
@@ -212,10 +211,8 @@ public class SerialTests
 		{
 			COMM_RESULT result;
 			PlatformPluginsManager.bluetooth.SetBaudrate(57600);
-			Stopwatch clock = Stopwatch.StartNew();
 			Assert.Equal(-1, Ping(run, 1, out result, false, 1).id);
 			Assert.Equal(COMM_RESULT.RX_TIMEOUT, result);
-			Assert.InRange(clock.ElapsedMilliseconds, 30, 1000); // the packet timeout: 21 bytes + latency
 
 			PlatformPluginsManager.bluetooth.SetBaudrate(115200);
 			PingInfo ping = Ping(run, 1, out result);

@@ -2,6 +2,7 @@
 // it draws nothing; text areas keep their text and take the typed keys when they have keyboard control.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 
 namespace UnityEngine
 {
@@ -19,10 +20,8 @@ namespace UnityEngine
 		public Vector2 mousePosition { get; set; }
 		public bool shift { get { return (modifiers & EventModifiers.Shift) != 0; } }
 		public bool control { get { return (modifiers & EventModifiers.Control) != 0; } }
-		public bool alt { get { return (modifiers & EventModifiers.Alt) != 0; } }
 		public bool command { get { return (modifiers & EventModifiers.Command) != 0; } }
 		public bool isKey { get { return _type == EventType.KeyDown || _type == EventType.KeyUp; } }
-		public bool isMouse { get { return _type == EventType.MouseDown || _type == EventType.MouseUp || _type == EventType.MouseMove || _type == EventType.MouseDrag; } }
 		public void Use() { _type = EventType.Used; }
 
 		public static Event current { get; set; }
@@ -100,21 +99,35 @@ namespace UnityEngine
 		static readonly Dictionary<string, int> _names = new Dictionary<string, int>();
 		static int _lastId;
 		internal static string _nextName;
+		static string _focused; // keyboard focus stays with the control of this name: its ID in each pass that draws it, else none
 
 		public static int keyboardControl { get; set; }
 		public static int hotControl { get; set; }
-		static string _copyBuffer = string.Empty;
-		internal static string systemCopyBuffer { get { return _copyBuffer; } set { _copyBuffer = value ?? string.Empty; } }
+		// The system's clipboard: the X display's (the program runs under Xvfb), through xclip, which serves what it was given after it returns.
+		internal static string systemCopyBuffer { get { return Xclip("-o", null); } set { Xclip("-i", value ?? string.Empty); } }
 
-		internal static void BeginPass() { _lastId = 0; _nextName = null; }
-		internal static void Reset() { _states.Clear(); _names.Clear(); keyboardControl = hotControl = 0; BeginPass(); }
-		internal static void Focus(string name) { int id; keyboardControl = name != null && _names.TryGetValue(name, out id) ? id : 0; }
-		internal static string FocusedName() { foreach (var kv in _names) if (kv.Value == keyboardControl && keyboardControl != 0) return kv.Key; return string.Empty; }
+		static string Xclip(string direction, string input)
+		{
+			var info = new ProcessStartInfo("xclip", "-selection clipboard " + direction) { UseShellExecute = false };
+			info.RedirectStandardInput = input != null;
+			info.RedirectStandardOutput = info.RedirectStandardError = input == null; // not with -i: the copy it leaves serving keeps them open
+			using (Process xclip = Process.Start(info))
+			{
+				if (input != null) { xclip.StandardInput.Write(input); xclip.StandardInput.Close(); }
+				string output = input == null ? xclip.StandardOutput.ReadToEnd() : string.Empty;
+				xclip.WaitForExit();
+				return output;
+			}
+		}
+
+		internal static void BeginPass() { _lastId = keyboardControl = 0; _nextName = null; _names.Clear(); }
+		internal static void Reset() { _states.Clear(); _focused = null; hotControl = 0; BeginPass(); }
+		internal static void Focus(string name) { _focused = name; int id; keyboardControl = name != null && _names.TryGetValue(name, out id) ? id : 0; }
 
 		public static int GetControlID(FocusType focus)
 		{
 			int id = ++_lastId;
-			if (_nextName != null) { _names[_nextName] = id; _nextName = null; }
+			if (_nextName != null) { _names[_nextName] = id; if (_nextName == _focused) keyboardControl = id; _nextName = null; }
 			return id;
 		}
 
@@ -180,7 +193,6 @@ namespace UnityEngine
 		public static string TextArea(Rect position, string text) { return GUIUtility.DoTextField(text, -1, true); }
 		public static void SetNextControlName(string name) { GUIUtility._nextName = name; }
 		public static void FocusControl(string name) { GUIUtility.Focus(name); }
-		public static string GetNameOfFocusedControl() { return GUIUtility.FocusedName(); }
 	}
 
 	public class GUILayout

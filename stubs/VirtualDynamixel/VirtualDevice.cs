@@ -33,6 +33,7 @@ public class VirtualDevice
 	private readonly StringBuilder _line = new StringBuilder();
 	private List<byte> _image;
 	private bool _blockDone;
+	private int _written = -1; // the version named by the header of the image being written in blocks (-1: not yet read)
 	// The XL-320's loader (model 350) takes "L" at once and the image in 128-byte blocks, each with its byte sum, answering
 	// "O:" (then "X" from the program for the next) or "X:".
 	private bool Blocks { get { return ModelNumber == 350; } }
@@ -269,7 +270,7 @@ public class VirtualDevice
 			else if (_blockDone)
 			{
 				_blockDone = false;
-				if (c != 'X') { _image = null; FirmwareVersion = LatestVersion; i--; } // "X": the next block; else the image has ended
+				if (c != 'X') { _image = null; FirmwareVersion = _written; i--; } // "X": the next block; else the image has ended
 			}
 			else if (_image != null)
 			{
@@ -291,9 +292,10 @@ public class VirtualDevice
 			return Block();
 		if (_image != null && _image.Count > 0)
 		{
-			bool ok = SumOk();
+			int version = ImageVersion();
+			bool ok = SumOk() && version >= 0;
 			_image = null;
-			if (ok) FirmwareVersion = LatestVersion;
+			if (ok) FirmwareVersion = version;
 			return ok ? "\r\nSuccess\r\n-" : "\r\nFail\r\n-";
 		}
 		return _image == null && _line.Length > 0 ? LoaderCommand() : "";
@@ -308,9 +310,17 @@ public class VirtualDevice
 		return (byte)sum == _image[_image.Count - 1];
 	}
 
+	// The version that the image's placeholder header ("ROBOTIS placeholder firmware <Name> V<n>") names, if it names this model; else -1.
+	private int ImageVersion()
+	{
+		Match header = Regex.Match(Encoding.ASCII.GetString(_image.ToArray()), @"^ROBOTIS placeholder firmware (.+?) V(\d+)\n");
+		return header.Success && header.Groups[1].Value == Name ? int.Parse(header.Groups[2].Value) : -1;
+	}
+
 	private string Block()
 	{
-		bool ok = SumOk();
+		if (_written < 0) _written = ImageVersion(); // the first block holds the header
+		bool ok = SumOk() && _written >= 0;
 		_image.Clear();
 		_blockDone = ok;
 		if (!ok) _image = null;
@@ -325,6 +335,7 @@ public class VirtualDevice
 		{
 			case "L":
 				_image = new List<byte>();
+				_written = -1;
 				return "\r\nReady..";
 			case "v":
 				return "\r\nSYSTEM O.K. (" + BootloaderName + " Boot loader V1.00)\n-";

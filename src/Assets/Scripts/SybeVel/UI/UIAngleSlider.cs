@@ -216,6 +216,7 @@ public class UIAngleSlider : RNguiIncreaseDecrease
             _expressionType = value;
             _Initialize();
             Degree = Degree;
+            UpdateLabel();
         }
 
     }
