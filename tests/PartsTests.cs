@@ -89,10 +89,12 @@ public class PartsTests
 			string directory = System.Environment.CurrentDirectory;
 			System.Environment.CurrentDirectory = System.IO.Path.GetFullPath(System.IO.Path.Combine(Application.dataPath, "../.."));
 			WMPlayer player = run.Find(Parts + "wmPlayer").GetComponent<WMPlayer>();
+			player.PlayExternalAudio(string.Empty); // no file: nothing to play, nor to stop at the next play
 			run.Do("call " + Parts + "wmPlayer PlayExternalAudio /tmp/song.wav");
 			System.Environment.CurrentDirectory = directory;
 			Process process = (Process)typeof(WMPlayer).GetField("_wmPlayerProcess", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(player);
 			Assert.False(process.HasExited);
+			process = Process.GetProcessById(process.Id); // the player releases its own at the stop
 			run.Do("call " + Parts + "wmPlayer StopExternalAudio");
 			Assert.True(process.WaitForExit(5000));
 		}

@@ -15,7 +15,7 @@ public class WMPlayer : SingletonBase<WMPlayer>
 	{
 		StopExternalAudio();
 		
-		if(_wmPlayerProcess == null)
+		if(_wmPlayerProcess == null && !string.IsNullOrEmpty(filePath))
 		{
 			_wmPlayerProcess = new Process();
 			_wmPlayerProcess.StartInfo.FileName = "wmplayer.exe";
@@ -47,12 +47,18 @@ public class WMPlayer : SingletonBase<WMPlayer>
 				{
 					System.Console.WriteLine(e);
 				}
+				catch(System.ComponentModel.Win32Exception e)
+				{
+					System.Console.WriteLine(e);
+				}
+				process.Dispose();
 			}
 		}
 
 		if(_wmPlayerProcess != null && !_wmPlayerProcess.HasExited)
 		{
 			_wmPlayerProcess.Kill();
+			_wmPlayerProcess.Dispose();
 			_wmPlayerProcess = null;
 		}
 	}
