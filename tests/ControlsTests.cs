@@ -137,7 +137,11 @@ public class ControlsTests
 			Assert.Contains("menu Delete", Log(run));
 			Assert.False(run.Find(M.TrimEnd('/')).GetComponent<Window>().IsOpened);
 
-			run.Do("click " + D + "radioButton", "click Controls/radioWindow/radioButtons2", "click Controls/radioWindow/okButton");
+			// Return on a prompt whose OK is disabled presses nothing, nor the OK of the radio window beneath
+			run.Do("click " + D + "radioButton", "click Controls/radioWindow/radioButtons2", "click " + D + "promptButton",
+				"call Controls/promptWindow/okButton set_IsEnabled False", "key Return");
+			Assert.True(run.Find("Controls/promptWindow").GetComponent<Window>().IsOpened && run.Find("Controls/radioWindow").GetComponent<Window>().IsOpened);
+			run.Do("click Controls/promptWindow/cancelButton", "click Controls/radioWindow/okButton");
 			Assert.Contains("radio Large", Log(run));
 			run.Do("click " + D + "valueInputButton", "type Controls/valueInputWindow/numericInput 7x", "key Return", "wait 0.1");
 			Assert.Contains("value 7", Log(run));

@@ -422,7 +422,7 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
                     Debug.Log("1. Return key Down ");
                     button.onClick();
                 }
-                else
+                else if (!button.window.IsOpened)
                 {
                     Debug.Log("2. Return key Down ");
                     OnKeyDownReturn();
