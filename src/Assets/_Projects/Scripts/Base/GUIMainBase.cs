@@ -878,9 +878,11 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
             switch (type)
             {
                 case LogType.Notice:
+                case LogType.NoticeLong:
                     logger.Log(_noticeLogColor, _noticeTag, message);
                     UIAudioManager.PlaySound(UIAudioManager.SoundType.Notice); break;
                 case LogType.Error:
+                case LogType.ErrorLong:
                     logger.Log(_errorLogColor, _errorTag, message);
                     UIAudioManager.PlaySound(UIAudioManager.SoundType.Warning); break;
             }
