@@ -143,7 +143,13 @@ public static class Program
 				Frame();
 				break;
 			case "scroll":
-				UICamera.Scroll(target, words.Length > 2 ? float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture) : 0f);
+				float amount = 0f;
+				if (words.Length > 2 && !float.TryParse(words[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount))
+				{
+					Console.WriteLine("! scroll PATH DELTA");
+					return 0;
+				}
+				UICamera.Scroll(target, amount);
 				Frame();
 				break;
 			case "hover":
@@ -153,7 +159,14 @@ public static class Program
 			case "drag":
 				// pressed, held a little (as a drag starts after a moment), moved, released
 				string[] xy = (words.Length > 2 ? words[2] : "0 0").Split(' ');
-				Vector2 delta = new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), xy.Length > 1 ? float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture) : 0f);
+				float dx, dy = 0f;
+				if (!float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dx)
+					|| (xy.Length > 1 && !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dy)))
+				{
+					Console.WriteLine("! drag PATH DX DY");
+					return 0;
+				}
+				Vector2 delta = new Vector2(dx, dy);
 				UICamera.Hover(target, true);
 				Host.MouseButton(0, true);
 				Frame();

@@ -32,6 +32,7 @@ public class ControlsTests
 			Assert.Equal(50, master.PickedItems.Count);
 
 			// drag a row below two others; sort by the first column; the slave's scroll goes to its master
+			run.Do("drag " + L + "insertList#0 0 -7S", "scroll " + L + "slaveList#3 -O.2"); // mistyped numbers: the run goes on
 			run.Do("drag " + L + "insertList#0 0 -75", "wait 0.2");
 			Assert.Equal(0, run.Find(L + "insertList").GetComponent<UIList3>().items[2].GetData<int>(0));
 			run.Do("click " + L + "sortButton", "wait 0.2");
