@@ -146,6 +146,8 @@ public class PartsTests
 		public Node Hidden { get { return _hidden; } set { _hidden = value; } }
 	}
 
+	public class Leaf : Node { }
+
 	[Fact]
 	public void DeepCopyCopiesArraysListsAndPrivateFields()
 	{
@@ -159,6 +161,8 @@ public class PartsTests
 		Assert.Equal("c", copy.children[0].name);
 		Assert.Equal("h", copy.Hidden.name);
 		Assert.Null(copy.Hidden.values);
+		// a derived class: its base's private fields too
+		Assert.Equal("h", ((Node)Util.DeepCopy(new Leaf { Hidden = new Node { name = "h" } })).Hidden.name);
 	}
 
 	[Fact]

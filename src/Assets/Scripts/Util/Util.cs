@@ -101,16 +101,19 @@ public static class Util
 		else if (type.IsClass)
 		{
 			object instance = Activator.CreateInstance(obj.GetType());
-			FieldInfo[] fields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-			foreach (FieldInfo field in fields)
+			for (Type declaring = type; declaring != null; declaring = declaring.BaseType)
 			{
-				object fieldValue = field.GetValue(obj);
-				if (fieldValue == null)
+				FieldInfo[] fields = declaring.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+				foreach (FieldInfo field in fields)
 				{
-					continue;
-				}
+					object fieldValue = field.GetValue(obj);
+					if (fieldValue == null)
+					{
+						continue;
+					}
 
-				field.SetValue(instance, DeepCopy(fieldValue));
+					field.SetValue(instance, DeepCopy(fieldValue));
+				}
 			}
 			return instance;
 		}
