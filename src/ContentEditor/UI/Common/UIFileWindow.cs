@@ -237,7 +237,7 @@ public class UIFileWindow : Window, IFileWindow
 		// 경로가 존재하지 않으면 이전 디렉토리
 		if (!Directory.Exists(path))
 		{
-			if (Path.IsPathRooted(path) && Path.GetDirectoryName(path) == path)
+			if (Path.IsPathRooted(path) && Path.GetDirectoryName(path) == null)
 			{
 				Debug.LogWarning("!! : " + path);
 				_files = new FileDescription[0];
