@@ -112,7 +112,7 @@ public static class DialogHelper
             fileDialog.initialDir = initialDirectory;
         }
         fileDialog.defExt = extensions[0];
-        fileDialog.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000200 | 0x00000008;
+        fileDialog.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000008;
         return fileDialog;
     }
     private static string _MakeFilter(string[] extensions)
