@@ -64,6 +64,7 @@ public class WinformThread
         });
         _dialogThead = new Thread(ts);
         _dialogThead.IsBackground = true;
+        _dialogThead.SetApartmentState(ApartmentState.STA);
         _isPlayingOpenThread = true;
         _dialogThead.Start();
     }
