@@ -53,7 +53,14 @@ public class WinformThread
                 {
                     foreach(Task task in taskList.Values)
                     {
-                        task.Process();
+                        try
+                        {
+                            task.Process();
+                        }
+                        catch(Exception e)
+                        {
+                            UnityEngine.Debug.LogError(e.ToString());
+                        }
                     }
                     Thread.Sleep(50);
                 }
