@@ -4,7 +4,7 @@ public abstract class CoroutineData<T>
 {
     public T data;
 
-    public sealed override string ToString() { return data.ToString(); }
+    public sealed override string ToString() { return data == null ? string.Empty : data.ToString(); }
 }
 
 public class CoroutineBool : CoroutineData<bool>
