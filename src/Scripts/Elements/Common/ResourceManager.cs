@@ -123,6 +123,7 @@ public class ResourceManager : SingletonBase<ResourceManager>
 		{
 			Debug.LogWarning(www.error);
 		}
+		www.Dispose();
 	}
 	
 	void _AddOrUpdate(ResourcePath texturePath, Texture2D loadedTexture)
