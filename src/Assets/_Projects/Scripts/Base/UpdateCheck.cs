@@ -35,6 +35,7 @@ public class UpdateCheck : SingletonBase<UpdateCheck>
             yield return null;
 
         UpdateState = updater.ExitCode == 1 ? UpdateCondition.UpdateAvailable : UpdateCondition.NoUpdate;
+        updater.Dispose();
     }
 
     public void ExcuteUpdate()
