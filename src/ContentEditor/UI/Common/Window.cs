@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 [ExecuteInEditMode]
 public class Window : CachedComponentBase
@@ -77,7 +78,7 @@ public class Window : CachedComponentBase
 		protected set
 		{
 			if (_okButtonStack.Contains(value))
-				_okButtonStack.Pop();
+				_okButtonStack = new Stack<UICommonButton>(_okButtonStack.Where(b => b != value).Reverse());
 			_okButtonStack.Push(value);
 		}
 	}
@@ -93,7 +94,7 @@ public class Window : CachedComponentBase
 		protected set
 		{
 			if (_cancelButtonStack.Contains(value))
-				_cancelButtonStack.Pop();
+				_cancelButtonStack = new Stack<UICommonButton>(_cancelButtonStack.Where(b => b != value).Reverse());
 			_cancelButtonStack.Push(value);
 		}
 	}
