@@ -419,7 +419,7 @@ public class UITree : UIItemsRootBase{
 			UITreeItem newTarget = list[i];
 			if (!newTarget.IsEnabled)
 			{
-				return;
+				continue;
 			}
 
 			newTarget.SelectedState = state;
@@ -472,7 +472,7 @@ public class UITree : UIItemsRootBase{
 			UITreeItem target = targets[i] as UITreeItem;
 			if (!target.IsEnabled)
 			{
-				return;
+				continue;
 			}
 
 			target.SelectedState = state;
