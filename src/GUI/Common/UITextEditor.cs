@@ -71,6 +71,14 @@ public class UITextEditor : UIControlBase
 		}
 	}
 
+	protected void OnDestroy()
+	{
+		if (resizableGroup != null)
+		{
+			resizableGroup.onResize -= UpdateSize;
+		}
+	}
+
 	public void UpdateSize()
 	{
 		Vector2 size = Size * ScreenResolution.HeightScale;

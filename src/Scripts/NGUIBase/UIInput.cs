@@ -775,6 +775,12 @@ public class UIInput : UIStateButton
         }
     }
 
+    protected void OnDestroy()
+    {
+        if (mBlankTex != null)
+            Destroy(mBlankTex);
+    }
+
     /// <summary>
     /// Insert the specified text string into the current input value, respecting selection and Input.maxChars limit.
     /// </summary>

@@ -26,6 +26,11 @@ public class Graph : CachedComponentBase
 		}
 	}
 
+	void OnDestroy()
+	{
+		Destroy(_material);
+	}
+
 	void Update()
 	{
 		if (isRedraw)

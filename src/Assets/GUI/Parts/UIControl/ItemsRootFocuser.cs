@@ -18,6 +18,13 @@ public class ItemsRootFocuser : MonoBehaviour
 		SingletonBase<ScreenResolution>.Instance.onScreenResize += _CalculateParameters;
 	}
 
+	protected void OnDestroy()
+	{
+		ScreenResolution screen = FindObjectOfType(typeof(ScreenResolution)) as ScreenResolution;
+		if (screen != null)
+			screen.onScreenResize -= _CalculateParameters;
+	}
+
 	protected void LateUpdate()
 	{
 		if (_lastRealScreenWidth != Screen.width || _lastRealScreenHeight != Screen.height)
