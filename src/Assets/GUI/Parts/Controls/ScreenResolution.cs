@@ -30,7 +30,7 @@ public class ScreenResolution : SingletonBase<ScreenResolution>
                logBuilder.Insert(0, value);
                if (logBuilder.Length > max)
                {
-                   logBuilder = logBuilder.Remove(max - 1, logBuilder.Length - max);
+                   logBuilder = logBuilder.Remove(max, logBuilder.Length - max);
                }
            }
        }
@@ -119,7 +119,7 @@ public class ScreenResolution : SingletonBase<ScreenResolution>
                if (isNarrowScreen == true)
                {
                    float scaleFactor = startResolutionSize.x/Screen.width;
-                   _resolutionSize.x = Screen.width;
+                   _resolutionSize.x = startResolutionSize.x;
                    _resolutionSize.y = Screen.height*scaleFactor;
 				   rootUI.manualHeight = (int)_resolutionSize.y;
 				   Debug.LogWarning("isNarrowScreen _resolutionSize : " + startResolutionSize + " : " + _resolutionSize + ":" + scaleFactor);
