@@ -106,7 +106,7 @@ public class ViewPortRoot : SingletonBase<ViewPortRoot>
 
     public void OpenMain3D()
     {
-        if (mainViewPortIndex < 0)
+        if (mainViewPortIndex < 0 || mainViewPortIndex >= _viewPorts.Count)
             return;
         _viewPorts[mainViewPortIndex].window.Open();
     }
