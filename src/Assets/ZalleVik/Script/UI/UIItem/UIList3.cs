@@ -357,6 +357,7 @@ public class UIList3 : UIItemsRootControl
 		catch (System.Exception)
 		{
 			UnityEngine.Debug.LogError(columnsIndex);
+			throw;
 		}
 	}
 
@@ -375,6 +376,7 @@ public class UIList3 : UIItemsRootControl
 		catch (System.Exception)
 		{
 			UnityEngine.Debug.LogError(columnsIndex);
+			throw;
 		}
 	}
 
