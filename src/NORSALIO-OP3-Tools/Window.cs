@@ -34,7 +34,7 @@ public abstract class MainWindowBase : Window, ITutorialOperator
 		set
 		{
 			_tutorialHide = value;
-			if (value) tutorialWindow.Hide();
+			if (value && tutorialWindow != null) tutorialWindow.Hide();
 		}
 	}
 

@@ -36,7 +36,7 @@ public abstract class SubWindowBase : Window, ITutorialOperator
 		set
 		{
 			_tutorialHide = value;
-			if (value == true)
+			if (value == true && tutorialWindow != null)
 			{
 				tutorialWindow.Hide ();
 			}
