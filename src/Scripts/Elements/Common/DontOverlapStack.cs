@@ -89,11 +89,9 @@ public class DontOverlapStack<T> where T : class
 	
 	int IndexOf(T target)
 	{
-		int code = target.GetHashCode();
 		for(int i = 0; i < data.Count; i++)
 		{
-			int curCode = data[i].GetHashCode();
-			if(code == curCode)
+			if(data[i] == target)
 			{
 				return i;
 			}
