@@ -88,14 +88,33 @@ public class ControlsTests
 		using (SceneRun run = Run("input"))
 		{
 			const string I = "Controls/inputWindow/";
-			run.Do("type " + I + "input abc", "key Home", "type " + I + "input X", "key LeftControl+A", "key LeftControl+C", "key End",
-				"key LeftControl+V", "key LeftArrow", "type " + I + "input -", "key Return");
-			Assert.Contains("input submitted: XabcXab-c", Log(run));
-			run.Do("type " + I + "numericInput 1a2.b5");
-			Assert.Equal("12.5", Text(run, I + "numericInput/label"));
-			run.Do("key Escape");
+			TextWriter console = System.Console.Out;
+			StringWriter output = new StringWriter();
+			System.Console.SetOut(output);
+			try
+			{
+				run.Do("type " + I + "input abc", "key Home", "type " + I + "input X", "key LeftControl+A", "key LeftControl+C", "key End",
+					"key LeftControl+V", "key LeftArrow", "type " + I + "input -", "key Return");
+				Assert.Contains("input submitted: XabcXab-c", Log(run));
+				run.Do("type " + I + "numericInput 1a2.b5");
+				Assert.Equal("12.5", Text(run, I + "numericInput/label"));
+				run.Do("key Escape");
+			}
+			finally { System.Console.SetOut(console); }
 			Assert.Contains("numericInput canceled", Log(run));
 			Assert.Equal(string.Empty, Text(run, I + "numericInput/label"));
+			// what was typed stays out of the program's log
+			Assert.DoesNotContain("XabcXab-c", output.ToString());
+			Assert.DoesNotContain("12.5", output.ToString());
+
+			// the text set while the IME composes a longer word: typing then replaces the text
+			run.Do("type " + I + "input ab");
+			Host.Composition = "gana";
+			run.Do("wait 0.1");
+			run.Find(I + "input").GetComponent<UIInput>().text = "xy";
+			Host.Composition = string.Empty;
+			run.Do("wait 0.1", "key Z", "key Return");
+			Assert.Contains("input submitted: z", Log(run));
 		}
 	}
 

@@ -40,6 +40,8 @@ namespace UnityEngine
 		/// <summary>The text of the IMGUI labels (GUI.Label) of the last frame's repaint.</summary>
 		public static string[] GuiLabels { get { return GUI._labels.ToArray(); } }
 		public static Vector3 MousePosition { get { return Input.mousePosition; } set { Input.mousePosition = value; } }
+		/// <summary>The text the IME is composing (Input.compositionString), until it is set empty.</summary>
+		public static string Composition { get { return Input._composition; } set { Input._composition = value ?? string.Empty; } }
 
 		/// <summary>The GameObjects without a parent, in creation order.</summary>
 		public static GameObject[] AllRootObjects
@@ -81,7 +83,7 @@ namespace UnityEngine
 			Engine.pendingDestroy.Clear();
 			_queue.Clear();
 			Input.held.Clear(); Input.down.Clear(); Input.up.Clear();
-			Input._inputString = string.Empty;
+			Input._inputString = Input._composition = string.Empty;
 			Input._scroll = 0;
 			Input.mousePosition = Vector3.zero;
 			QuitRequested = false;

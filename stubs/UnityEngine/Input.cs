@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input (and Touch): its state is set by the host (Host.KeyDown/KeyUp/Type/MouseButton/MousePosition), frame by frame.
+// Stand-in for UnityEngine.Input (and Touch): its state is set by the host (Host.KeyDown/KeyUp/Type/MouseButton/MousePosition/Composition), frame by frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,7 +12,7 @@ namespace UnityEngine
 	{
 		// Mouse buttons are kept as KeyCode.Mouse0.. in the same sets, as anyKey counts them too.
 		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		internal static string _inputString = string.Empty;
+		internal static string _inputString = string.Empty, _composition = string.Empty;
 		internal static float _scroll;
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
@@ -30,7 +30,7 @@ namespace UnityEngine
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { return new Touch(); }
 
-		public static string compositionString { get { return string.Empty; } }
+		public static string compositionString { get { return _composition; } }
 		public static Vector2 compositionCursorPos { get; set; }
 		public static IMECompositionMode imeCompositionMode { get; set; }
 

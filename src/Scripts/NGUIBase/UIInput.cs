@@ -78,10 +78,12 @@ public class UIInput : UIStateButton
             if (selected)
             {
                 string ime = Input.compositionString;
-                if (ime.Length > 0) { labelText = _Insert(labelText, ime, ref mSelectionStart, ref mSelectionEnd); }
+                int start = mSelectionStart;
+                int end = mSelectionEnd;
+                if (ime.Length > 0) { labelText = _Insert(labelText, ime, ref start, ref end); }
                 ShowCaret();
                 ShowHighlight();
-                RepositeCaretAndHighlight(labelText, mSelectionStart, mSelectionEnd);
+                RepositeCaretAndHighlight(labelText, start, end);
             }
             else
             {
@@ -296,7 +298,7 @@ public class UIInput : UIStateButton
                     }
                     _text = labelText;
                     defaultText = _text;
-                    Debug.Log("Input Submit " + _text);
+                    Debug.Log("Input Submit");
                     if (onSubmit != null)
                     {
                         onSubmit(_text);
@@ -304,7 +306,7 @@ public class UIInput : UIStateButton
                 }
                 else
                 {
-                    Debug.Log("Input Cancel " + _text);
+                    Debug.Log("Input Cancel");
                     if (onCancel != null)
                     {
                         onCancel(_text);
