@@ -34,6 +34,9 @@ public class ControlsTests
 			// drag a row below two others; sort by the first column; the slave's scroll goes to its master
 			run.Do("drag " + L + "insertList#0 0 -75", "wait 0.2");
 			Assert.Equal(0, run.Find(L + "insertList").GetComponent<UIList3>().items[2].GetData<int>(0));
+			// a drag from the row whose Ctrl-press unpicked it drags nothing, and the list lets go
+			run.Do("click " + L + "insertList#3", "hold LeftControl", "drag " + L + "insertList#3 0 -75", "release LeftControl", "wait 0.2");
+			Assert.False(run.Find(L + "insertList").GetComponent<UIList3>().IsGrabbing);
 			run.Do("click " + L + "sortButton", "wait 0.2");
 			Assert.Contains("list#0/column0: 49", run.Screen);
 			run.Do("scroll " + L + "slaveList#3 -0.2", "wait 0.5");

@@ -384,7 +384,7 @@ public abstract class UIItemsRootBase : UIControlBase
         if (useDragdropOrScroll == false) return;
 
         bool dragged = _isDragging;
-        if (dragged)
+        if (dragged && _dragItems.Count > 0)
         {
             _dragItems.Sort(
                 delegate(UIItemBase item1, UIItemBase item2) { return item1.ItemID.CompareTo(item2.ItemID); }
