@@ -192,6 +192,13 @@ public class ControlsTests
 			// the loggers show the events
 			Assert.Contains("column2: toggle on", run.Screen);
 			Assert.Contains("logger2: select Selected1", run.Screen);
+			// a disabled select button keeps its state and reports nothing
+			UISelectButton select = run.Find(B + "selectButton").GetComponent<UISelectButton>();
+			string log = Log(run);
+			select.IsEnabled = false;
+			run.Do("click " + B + "selectButton");
+			Assert.Equal(SelectedState.Selected2, select.SelectedState);
+			Assert.Equal(log, Log(run));
 		}
 	}
 

@@ -12,6 +12,8 @@ public class UISelectButton : UICommonButton
     protected override void OnClick()
     {
         base.OnClick();
+        if (Root3D.IsMultiTouching || !IsEnabled)
+            return;
         if (Input.GetMouseButtonUp(0))
         {
             if (SelectedState == SelectedState.Selected1)
