@@ -332,6 +332,9 @@ public class ControlsTests
 			Assert.Equal(0, value.Value);
 			run.Do("click " + V + "decreaseButton");
 			Assert.Equal(0, value.Value);
+			// a new format with more decimals takes the value as given
+			run.Do("call " + V + "valueController Initialize 0 100 1.25 0.01 0.00 mm", "wait 0.1");
+			Assert.Equal(1.25, value.Value);
 		}
 	}
 }

@@ -190,9 +190,9 @@ public class UIValueController : RNguiIncreaseDecrease
 	{
 		CtrlValue.min = min;
 		CtrlValue.max = max;
-		CtrlValue.Value = value;
 		CtrlValue.stepSize = stepSize;
 		CtrlValue.format = format;
 		CtrlValue.measure = measure;
+		CtrlValue.Value = value;
 	}
 }
