@@ -34,6 +34,16 @@ public class PartsTests
 			Assert.True(run.Find("View3D/root3D/lowEndLabel").GetComponent<UILabel>().enabled);
 			Assert.False(run.Find("View3D/autoDisable/item0").activeSelf); // outside the corners
 			Assert.True(run.Find("View3D/autoDisable/item3").activeSelf);
+			run.Find("View3D/autoDisable/item3").transform.localPosition = new Vector3(0f, 300f, 0f); // within x, above
+			run.Do("call View3D/autoDisable Reposition");
+			Assert.False(run.Find("View3D/autoDisable/item3").activeSelf);
+
+			// a model on a layer that neither 3D camera has: its billboard stays where it is
+			Transform label = run.Find("View3D/bilboards/bilboard0/label").transform;
+			Vector3 at = label.localPosition;
+			model.gameObject.layer = 8;
+			label.GetComponent<UI3DLabel>().Reposite();
+			Assert.Equal(at, label.localPosition);
 		}
 	}
 

@@ -57,6 +57,9 @@ public abstract class UI3DBilboardBase : UIControlBase
     _prev3DObjectPos = transform3D.position;
 
     _InitCamera();
+    if (camera3D == null) {
+      return;
+    }
     var screenPoint = camera3D.WorldToScreenPoint(transform3D.position);
     var isVisible = camera3D.gameObject.activeInHierarchy && camera3D.enabled && screenPoint.z > 0;
     if (!_prevIsVisible && !isVisible) {
@@ -89,7 +92,7 @@ public abstract class UI3DBilboardBase : UIControlBase
       if (widget) {
         widget.enabled = isVisible;
       }
-      if (widget.collider) {
+      if (widget && widget.collider) {
         widget.collider.enabled = isVisible;
       }
 

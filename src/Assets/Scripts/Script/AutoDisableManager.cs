@@ -58,14 +58,14 @@ public class AutoDisableManager : CachedComponentBase
   {
     var isX = position.x < topLeft.position.x || position.x > bottomRight.position.x;
 
-    if (!isX) {
-      return true;
+    if (isX) {
+      return false;
     }
 
     var isY = position.y > topLeft.position.y || position.y < bottomRight.position.y;
-    if (!isY) {
-      return true;
+    if (isY) {
+      return false;
     }
-    return false;
+    return true;
   }
 }
