@@ -51,7 +51,14 @@ public class PartsTests
 	public void GraphRedrawKeepsOnePointPerValue()
 	{
 		using (SceneRun run = new SceneRun(GraphScene.Build).Do("wait 0.2", "call Graph/graphSample/graph0 Redraw"))
-			Assert.Equal(20, run.Find("Graph/graphSample/graph0").transform.childCount);
+		{
+			Transform graph = run.Find("Graph/graphSample/graph0").transform;
+			Assert.Equal(20, graph.childCount);
+			// a point taken from the middle leaves no gap: the segments stay one step apart
+			run.Do("call Graph/graphSample/graph0 RemoveDataAndPoint 5");
+			for (int i = 1; i < graph.childCount; ++i)
+				Assert.Equal(1f, graph.GetChild(i).localPosition.x - graph.GetChild(i - 1).localPosition.x, 3);
+		}
 	}
 
 	[Fact]

@@ -64,6 +64,25 @@ public class Graph : CachedComponentBase
 	{
 		_yList.RemoveAt(x);
 		DestroyImmediate(CachedTransform.GetChild(x).gameObject);
+		// the line flows to the right (removing the first point leaves the rest in place): the segments before the removed
+		// point move one step right, and the segment after it is drawn again from the point before
+		for (int ix = 0; ix < x; ++ix)
+		{
+			CachedTransform.GetChild(ix).localPosition += new Vector3(xStep, 0f, 0f);
+		}
+		if (x > 0 && x < _yList.Count)
+		{
+			Transform line = CachedTransform.GetChild(x);
+			Vector3 current = new Vector3(line.localPosition.x + xStep * 0.5f, 0f, _yList[x] * yStep);
+			Vector3 prev = new Vector3(current.x - xStep, 0f, _yList[x - 1] * yStep);
+			line.localPosition = (prev + current) * 0.5f;
+			line.localScale = new Vector3(Vector3.Distance(prev, current), 0f, lineWidth);
+			line.localRotation = Quaternion.Euler(0f, -Mathf.Atan2(current.z - prev.z, xStep) * Mathf.Rad2Deg, 0f);
+		}
+		else if (x > 0)
+		{
+			_prevPosition.z = _yList[x - 1] * yStep;
+		}
 	}
 
 	public void AddDataAndPoint(float y)
