@@ -35,6 +35,9 @@ public class ControlsTests
 			run.Do("drag " + L + "insertList#0 0 -7S", "scroll " + L + "slaveList#3 -O.2"); // mistyped numbers: the run goes on
 			run.Do("drag " + L + "insertList#0 0 -75", "wait 0.2");
 			Assert.Equal(0, run.Find(L + "insertList").GetComponent<UIList3>().items[2].GetData<int>(0));
+			// a drag from the row whose Ctrl-press unpicked it drags nothing, and the list lets go
+			run.Do("click " + L + "insertList#3", "hold LeftControl", "drag " + L + "insertList#3 0 -75", "release LeftControl", "wait 0.2");
+			Assert.False(run.Find(L + "insertList").GetComponent<UIList3>().IsGrabbing);
 			run.Do("click " + L + "sortButton", "wait 0.2");
 			Assert.Contains("list#0/column0: 49", run.Screen);
 			run.Do("scroll " + L + "slaveList#3 -0.2", "wait 0.5");
@@ -89,14 +92,33 @@ public class ControlsTests
 		using (SceneRun run = Run("input"))
 		{
 			const string I = "Controls/inputWindow/";
-			run.Do("type " + I + "input abc", "key Home", "type " + I + "input X", "key LeftControl+A", "key LeftControl+C", "key End",
-				"key LeftControl+V", "key LeftArrow", "type " + I + "input -", "key Return");
-			Assert.Contains("input submitted: XabcXab-c", Log(run));
-			run.Do("type " + I + "numericInput 1a2.b5");
-			Assert.Equal("12.5", Text(run, I + "numericInput/label"));
-			run.Do("key Escape");
+			TextWriter console = System.Console.Out;
+			StringWriter output = new StringWriter();
+			System.Console.SetOut(output);
+			try
+			{
+				run.Do("type " + I + "input abc", "key Home", "type " + I + "input X", "key LeftControl+A", "key LeftControl+C", "key End",
+					"key LeftControl+V", "key LeftArrow", "type " + I + "input -", "key Return");
+				Assert.Contains("input submitted: XabcXab-c", Log(run));
+				run.Do("type " + I + "numericInput 1a2.b5");
+				Assert.Equal("12.5", Text(run, I + "numericInput/label"));
+				run.Do("key Escape");
+			}
+			finally { System.Console.SetOut(console); }
 			Assert.Contains("numericInput canceled", Log(run));
 			Assert.Equal(string.Empty, Text(run, I + "numericInput/label"));
+			// what was typed stays out of the program's log
+			Assert.DoesNotContain("XabcXab-c", output.ToString());
+			Assert.DoesNotContain("12.5", output.ToString());
+
+			// the text set while the IME composes a longer word: typing then replaces the text
+			run.Do("type " + I + "input ab");
+			Host.Composition = "gana";
+			run.Do("wait 0.1");
+			run.Find(I + "input").GetComponent<UIInput>().text = "xy";
+			Host.Composition = string.Empty;
+			run.Do("wait 0.1", "key Z", "key Return");
+			Assert.Contains("input submitted: z", Log(run));
 		}
 	}
 
@@ -175,6 +197,13 @@ public class ControlsTests
 			// the loggers show the events
 			Assert.Contains("column2: toggle on", run.Screen);
 			Assert.Contains("logger2: select Selected1", run.Screen);
+			// a disabled select button keeps its state and reports nothing
+			UISelectButton select = run.Find(B + "selectButton").GetComponent<UISelectButton>();
+			string log = Log(run);
+			select.IsEnabled = false;
+			run.Do("click " + B + "selectButton");
+			Assert.Equal(SelectedState.Selected2, select.SelectedState);
+			Assert.Equal(log, Log(run));
 		}
 	}
 
@@ -308,6 +337,9 @@ public class ControlsTests
 			Assert.Equal(0, value.Value);
 			run.Do("click " + V + "decreaseButton");
 			Assert.Equal(0, value.Value);
+			// a new format with more decimals takes the value as given
+			run.Do("call " + V + "valueController Initialize 0 100 1.25 0.01 0.00 mm", "wait 0.1");
+			Assert.Equal(1.25, value.Value);
 		}
 	}
 }

@@ -34,6 +34,16 @@ public class PartsTests
 			Assert.True(run.Find("View3D/root3D/lowEndLabel").GetComponent<UILabel>().enabled);
 			Assert.False(run.Find("View3D/autoDisable/item0").activeSelf); // outside the corners
 			Assert.True(run.Find("View3D/autoDisable/item3").activeSelf);
+			run.Find("View3D/autoDisable/item3").transform.localPosition = new Vector3(0f, 300f, 0f); // within x, above
+			run.Do("call View3D/autoDisable Reposition");
+			Assert.False(run.Find("View3D/autoDisable/item3").activeSelf);
+
+			// a model on a layer that neither 3D camera has: its billboard stays where it is
+			Transform label = run.Find("View3D/bilboards/bilboard0/label").transform;
+			Vector3 at = label.localPosition;
+			model.gameObject.layer = 8;
+			label.GetComponent<UI3DLabel>().Reposite();
+			Assert.Equal(at, label.localPosition);
 		}
 	}
 
@@ -41,7 +51,14 @@ public class PartsTests
 	public void GraphRedrawKeepsOnePointPerValue()
 	{
 		using (SceneRun run = new SceneRun(GraphScene.Build).Do("wait 0.2", "call Graph/graphSample/graph0 Redraw"))
-			Assert.Equal(20, run.Find("Graph/graphSample/graph0").transform.childCount);
+		{
+			Transform graph = run.Find("Graph/graphSample/graph0").transform;
+			Assert.Equal(20, graph.childCount);
+			// a point taken from the middle leaves no gap: the segments stay one step apart
+			run.Do("call Graph/graphSample/graph0 RemoveDataAndPoint 5");
+			for (int i = 1; i < graph.childCount; ++i)
+				Assert.Equal(1f, graph.GetChild(i).localPosition.x - graph.GetChild(i - 1).localPosition.x, 3);
+		}
 	}
 
 	[Fact]
