@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -80,6 +82,21 @@ public class StartTests
 			screen = run.Screen;
 			Assert.Contains("[AX-12A]", screen);
 			Assert.DoesNotContain("[XL-320]", screen);
+
+			// the descriptions read alike under a comma-decimal culture: an angle range written "300.0" is 300
+			string data = Path.Combine(Path.GetTempPath(), "rplus-xml"), dataPath = Host.DataPath;
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Directory.CreateDirectory(Path.Combine(data, "Assets"));
+			Directory.CreateDirectory(Path.Combine(data, "ExternalXml"));
+			File.WriteAllText(Path.Combine(data, "ExternalXml", "XL-320.xml"),
+				File.ReadAllText(Path.Combine(dataPath, "../ExternalXml/XL-320.xml")).Replace("AngleRange=\"300\"", "AngleRange=\"300.0\""));
+			try
+			{
+				Host.DataPath = Path.Combine(data, "Assets");
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				Assert.Equal(300f, new GameObject().AddComponent<ManagerDataBase>().FindDescription("XL-320").angleRange);
+			}
+			finally { Host.DataPath = dataPath; Thread.CurrentThread.CurrentCulture = culture; }
 		}
 	}
 

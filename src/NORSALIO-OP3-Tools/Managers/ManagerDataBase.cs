@@ -129,7 +129,7 @@ public class ManagerDataBase : DataBase<ManagerDataBase>
 			var xmldevice = doc[xmlDevice];
 			device.name = xmldevice.Attributes[xmlName].Value;
 			device.modelNumber = int.Parse(xmldevice.Attributes[xmlModelNumber].Value);
-			device.angleRange = float.Parse(xmldevice.Attributes[xmlAngleRange].Value);
+			device.angleRange = float.Parse(xmldevice.Attributes[xmlAngleRange].Value, System.Globalization.CultureInfo.InvariantCulture);
 
 			var typeValue = xmldevice.Attributes[xmlType].Value;
 			switch (typeValue)
