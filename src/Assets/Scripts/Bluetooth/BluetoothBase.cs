@@ -766,7 +766,7 @@ public abstract class BluetoothBase
 				{
 					ix += 4;
 					CoroutineByteArray rxData = new CoroutineByteArray(7);
-					int tryCount = 4;
+					int tryCount = 0;
 					do
 					{
 						yield return mono.StartCoroutine(ReadDxlAsyncOld(result, id, 0, 7, rxData));
