@@ -143,12 +143,13 @@ public static class Context
             for (int i = 0; i < sortingBaudrateTypeKey.Count; i++) cashDict.Add(sortingBaudrateTypeKey[i], dictonary[sortingBaudrateTypeKey[i]]);
             All = cashDict;
 
-            if (!BaudrateList.Contains(baudrateType))
+            if (!BaudrateList.Contains(baudrateType) || !All.ContainsKey(prevType))
             {
                 if (!All.ContainsKey(prevType))
                     BaudrateList.Remove(prevType);
 
-                BaudrateList.Add(baudrateType);
+                if (!BaudrateList.Contains(baudrateType))
+                    BaudrateList.Add(baudrateType);
                 BaudrateList.Sort();
                 SaveBaudrateList();
             }
