@@ -543,7 +543,7 @@ public class ControlTableWindow : SubWindowBase
 
 		int retryCount = 1;
 
-		bool tryController = true, tryDxlProtocol = false;
+		bool tryController = false, tryDxlProtocol = false;
 		var deviceNames = Context.Menu.Products;
 		var modelNumbers = new List<int>();
 		foreach (var deviceName in deviceNames)

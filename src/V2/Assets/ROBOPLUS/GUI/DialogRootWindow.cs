@@ -655,7 +655,7 @@ public class DialogRootWindow : SubWindowBase {
 			BaudrateV2Type[] dxlBaudrateMask =  Context.Test.BaudrateList.ToArray();
 			
 			int retryCount = 1;
-			bool tryController = true;
+			bool tryController = false;
 			bool tryDxlProtocol = false;
 			
 			List<string> deviceNames = Context.Menu.Products;
