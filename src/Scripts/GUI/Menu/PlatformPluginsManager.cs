@@ -267,7 +267,7 @@ public class PlatformPluginsManager : SingletonBase<PlatformPluginsManager>
 
         for (int i = 0; i < portList.Length; i++)
         {
-            if (portList[i].Contains(portName))
+            if (portList[i].EndsWith("\n" + portName))
             {
                 string[] splitList = Tool.SplitNewline(portList[i]);
                 string deviceName = splitList[0];
@@ -307,7 +307,7 @@ public class PlatformPluginsManager : SingletonBase<PlatformPluginsManager>
 
             for (int i = 0; i < portList.Length; i++)
             {
-                if (portList[i].Contains(portName))
+                if (portList[i].EndsWith("\n" + portName))
                 {
                     string[] splitList = Tool.SplitNewline(portList[i]);
                     string deviceName = splitList[0];               
@@ -327,7 +327,7 @@ public class PlatformPluginsManager : SingletonBase<PlatformPluginsManager>
             
             for (int i = 0; i < portList.Length; i++)
             {
-                if (portList[i].Contains(portName))
+                if (portList[i].EndsWith("\n" + portName))
                 {
                     string[] splitList = Tool.SplitNewline(portList[i]);
                     string deviceName = splitList[0];               
