@@ -171,6 +171,7 @@ public class DialogPortWindow : DialogFunctionWindow
 						}
 					}
 				}
+				yield return StartCoroutine(Bluetooth.DoDisconnect());
 			}
 		}
 
