@@ -187,7 +187,7 @@ public class DialogBaudrateWindow : DialogFunctionWindow
 	{
 		for (int i = 0; i < baudrateButtons.Length; i++)
 		{
-			if (baudrateButtons[i].IsChecked == true)
+			if (baudrateButtons[i].IsEnabled && baudrateButtons[i].IsChecked == true)
 			{
 				return true;
 			}
