@@ -1621,7 +1621,7 @@ public class DialogRootWindow : SubWindowBase {
 				yield return Main.StartCoroutine(Bluetooth.WriteByteAsync(commResult, 200, 12, (byte)BaudrateV2Type.BPS1000000, true));
 			}
 			if (processSucceed.data) {
-				if (target.CanNotUpdate && dialogWindow.DataList[0].dialogType == DialogType.manage_Start) {
+				if (target.CanNotUpdate && dialogWindow.DataList[0].dialogType == DialogType.recovery_Information) {
 					GUIMainBase.Log(GUIMainBase.LogType.NoticeLong, 
 						string.Format("{0}\n\n{1}", Localization.Instance.Get("msg_SucceedInstall"), Localization.Instance.Get("To proceed with the test, click the [Update & Test] menu after turning on the controller back.")),
 						false
