@@ -146,6 +146,8 @@ public class BluetoothForWindows : BluetoothBase
 		catch (Exception e)
 		{
 			Debug.LogWarning("SetBaudrate " + baudrate + " : " + e.Message);
+			_baudrate = Port.BaudRate;
+			base.SetBaudrate(_baudrate);
 		}
 	}
 
