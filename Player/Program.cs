@@ -144,7 +144,7 @@ public static class Program
 				break;
 			case "scroll":
 				float amount = 0f;
-				if (words.Length > 2 && !float.TryParse(words[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount))
+				if (words.Length > 2 && !Number(words[2], out amount))
 				{
 					Console.WriteLine("! scroll PATH DELTA");
 					return 0;
@@ -160,8 +160,7 @@ public static class Program
 				// pressed, held a little (as a drag starts after a moment), moved, released
 				string[] xy = (words.Length > 2 ? words[2] : "0 0").Split(' ');
 				float dx, dy = 0f;
-				if (!float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dx)
-					|| (xy.Length > 1 && !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dy)))
+				if (!Number(xy[0], out dx) || (xy.Length > 1 && !Number(xy[1], out dy)))
 				{
 					Console.WriteLine("! drag PATH DX DY");
 					return 0;
@@ -197,6 +196,12 @@ public static class Program
 				break;
 		}
 		return 0;
+	}
+
+	// A number as the commands write it (a point for decimals, whatever the machine's culture).
+	static bool Number(string word, out float value)
+	{
+		return float.TryParse(word, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value);
 	}
 
 	// The object at the path of names from the root; "list#N" is the list's row N.
