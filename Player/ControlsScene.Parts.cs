@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
-// Issue 9's parts in the Controls scene (jobs 3-5), in the window "parts": the behaviours, the utilities and the iOS
+// The parts in the Controls scene, in the window "parts": the behaviours, the utilities and the iOS
 // Bluetooth transport. What no script of the program calls is driven by the console's "call" (PartsCommands) on the
 // part itself, or on the two drivers here (UtilitiesDriver, BluetoothDriver), which call the program's classes as
 // their callers would and show what came back in their "result" label.
@@ -24,7 +24,7 @@ public static partial class ControlsScene
 		camera.orthographicSize = 384f;
 		camera.transform.localPosition = new Vector3(0f, 0f, -10f);
 
-		// Job 3: behaviours
+		// Behaviours
 		Part<Spin>(p, "spin");
 		SpinWithMouse spinWithMouse = Part<SpinWithMouse>(p, "spinWithMouse");
 		spinWithMouse.target = spinWithMouse.transform;
@@ -82,7 +82,7 @@ public static partial class ControlsScene
 		audio.commonButtonSound = new UIAudioManager.SoundOption { clip = new AudioClip { name = "click" }, volume = 1f };
 		Part<UICommonButton>(p, "soundButton");
 
-		// Job 4: utilities
+		// Utilities
 		Need<Perform>(root);
 		Part<WMPlayer>(p, "wmPlayer");
 		ResourceManager resources = Part<ResourceManager>(p, "resourceManager");
@@ -94,7 +94,7 @@ public static partial class ControlsScene
 		utilities.result = Part<UILabel>(utilities.transform, "result");
 		utilities.poller = poller;
 
-		// Job 5: the iOS Bluetooth transport
+		// The iOS Bluetooth transport
 		Need<PlatformPluginsManager>(root);
 		BluetoothDriver bluetooth = Part<BluetoothDriver>(p, "bluetooth");
 		bluetooth.result = Part<UILabel>(bluetooth.transform, "result");

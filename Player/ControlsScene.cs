@@ -38,7 +38,7 @@ public static partial class ControlsScene
 		logger2.window = log;
 		logger2.uiCamera = cam.GetComponent<Camera>();
 
-		// Job 8: the tab group of the windows
+		// The tab group of the windows
 		UITabButtonGroup tabs = On<UITabButtonGroup>(Opened(Add<Window>(root, "tabs")));
 		tabs.window = tabs.GetComponent<Window>();
 		tabs.defaultTabIndex = 0;
@@ -71,7 +71,7 @@ public static partial class ControlsScene
 
 	static partial void AddParts(Transform root);
 
-	// Job 1: a list with Shift/Ctrl and dual picks, copy and sort; a list inserting what is pasted, dragged to reorder, with undo and
+	// A list with Shift/Ctrl and dual picks, copy and sort; a list inserting what is pasted, dragged to reorder, with undo and
 	// redo; a slave list of the first. UIList3Example fills the three.
 	static void Lists(Window window)
 	{
@@ -109,7 +109,7 @@ public static partial class ControlsScene
 		_texts["redoButton"] = "Redo";
 	}
 
-	// Job 2: a tree loaded by its button (rows fold by double-click; a pick takes the node's children).
+	// A tree loaded by its button (rows fold by double-click; a pick takes the node's children).
 	static void Tree(Window window, Transform prefabs)
 	{
 		Transform t = New(window.transform, "tree");
@@ -145,7 +145,7 @@ public static partial class ControlsScene
 		return data;
 	}
 
-	// Job 3: a multi-line editor and a viewer of a long text (the prompt window has the single-line editor).
+	// A multi-line editor and a viewer of a long text (the prompt window has the single-line editor).
 	static void Text(Window window)
 	{
 		UITextEditor editor = Add<UITextEditor>(window, "multiLineEditor");
@@ -163,7 +163,7 @@ public static partial class ControlsScene
 			+ "R+ Manager reads the table, shows each item and writes what you change.";
 	}
 
-	// Job 4: a text input and a numeric one (Enter submits, Escape cancels; both logged).
+	// A text input and a numeric one (Enter submits, Escape cancels; both logged).
 	static void Inputs(Window window)
 	{
 		foreach (UIInput input in new[] { Add<UIInput>(window, "input"), Add<UINumericInput>(window, "numericInput") })
@@ -174,7 +174,7 @@ public static partial class ControlsScene
 		}
 	}
 
-	// Jobs 5 and 6: buttons opening the file window (open, save), a context menu, radio buttons, a value input, a prompt, a toast, a progress.
+	// Buttons opening the file window (open, save), a context menu, radio buttons, a value input, a prompt, a toast, a progress.
 	static void Dialogs(Window window, ControlsMain main)
 	{
 		Transform root = main.transform;
@@ -235,7 +235,7 @@ public static partial class ControlsScene
 		});
 	}
 
-	// Job 7: the angle slider with its buttons, the round slider, the value controller with its step buttons.
+	// The angle slider with its buttons, the round slider, the value controller with its step buttons.
 	static void Values(Window window)
 	{
 		UIAngleSlider angle = Add<UIAngleSlider>(window, "angleSlider");
@@ -264,7 +264,7 @@ public static partial class ControlsScene
 		down.onPressUp = controller.ReleaseDecreaseButton;
 	}
 
-	// Job 8: a fold-up tab group switching a tab window group, a select button, a toggle, local buttons forwarding to a root button, a tooltip.
+	// A fold-up tab group switching a tab window group, a select button, a toggle, local buttons forwarding to a root button, a tooltip.
 	static void ButtonsAndTabs(Window window)
 	{
 		Window foldWindow = Add<Window>(window, "foldUpTabs");

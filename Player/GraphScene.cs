@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// GraphSample's scene (issue 9, job 2), made in code: three graphs under the sample, the viewport's corners, the
+/// GraphSample's scene, made in code: three graphs under the sample, the viewport's corners, the
 /// draggable camera and the background. GraphSample fills the graphs with random points and draws them; each frame it
 /// shifts a new point in (the oldest out) and scrolls the camera.
 /// </summary>

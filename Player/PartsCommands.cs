@@ -5,7 +5,7 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// The console's commands for the parts' scenes (issue 9), after Program's own:
+/// The console's commands for the parts' scenes, after Program's own:
 ///   show PATH                  the object's state: active, local position/rotation (euler)/scale, its components' state
 ///   call PATH METHOD [ARG...]  calls a public method of a component of the object (as another script would); prints what it returns
 ///   gui                        prints the IMGUI labels (GUI.Label) of the last frame

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The 3D view's scene (issue 9, job 1), made in code: Root3D with its perspective and orthographic cameras, the model
+/// The 3D view's scene, made in code: Root3D with its perspective and orthographic cameras, the model
 /// (a collider, so Root3D makes it an Object3D), Object3DObserver and UI3DCameraController (right-drag orbits, the wheel
 /// zooms), ViewPortRoot with two viewports (opening one closes the other), a virtual viewport, the billboards' root with
 /// a billboard window (a UI3DButton and a UI3DLabel over the model), an AutoDisableManager row and CameraControlTest's

@@ -3,7 +3,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: the Controls scene's controls, a job each through the console, then the rules they rest on.
+// The Controls scene's controls, a window each through the console, then the rules they rest on.
 public class ControlsTests
 {
 	const string L = "Controls/listsWindow/", D = "Controls/dialogsWindow/", V = "Controls/valuesWindow/", B = "Controls/buttonsWindow/";
@@ -207,7 +207,7 @@ public class ControlsTests
 		}
 	}
 
-	// The rules the jobs rest on.
+	// The rules the controls rest on.
 
 	[Fact]
 	public void UndoBufferDropsTheRedoTailAfterTheIndex()

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the 3D view, the graph, the behaviours, the utilities and the iOS Bluetooth transport, each through the
+// The 3D view, the graph, the behaviours, the utilities and the iOS Bluetooth transport, each through the
 // console in its scene; then the rules they rest on.
 public class PartsTests
 {
