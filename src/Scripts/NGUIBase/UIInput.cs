@@ -356,10 +356,8 @@ public class UIInput : UIStateButton
                 UICamera.selectedObject = CachedGameObject;
             }
             
-            int startIndex = 0;
             int charCount = input.Length;
-            int currentPosition = mSelectionStart;
-            for (int index = startIndex; index < charCount; ++index)
+            for (int index = 0; index < charCount; ++index)
             {
                 char ch = input[index];
                 if (ch == '\b'){
@@ -662,10 +660,10 @@ public class UIInput : UIStateButton
         Transform caretTransform = mCaret.CachedTransform;
         Transform highlightTransform = mHighlight.CachedTransform;
         string left = GetLeft(text,selectionStart,selectionEnd);
-        float height = label.font.CalculatePrintedSize(left, label.symbolStyle).x * t.localScale.y;
+        float leftWidth = label.font.CalculatePrintedSize(left, label.symbolStyle).x * t.localScale.y;
 
         string right = GetRight(text,selectionStart,selectionEnd);
-        float right2 = label.font.CalculatePrintedSize(right, label.symbolStyle).x * t.localScale.y;
+        float rightWidth = label.font.CalculatePrintedSize(right, label.symbolStyle).x * t.localScale.y;
 
 
 
@@ -682,7 +680,7 @@ public class UIInput : UIStateButton
             case UIWidget.Pivot.Bottom:
                 {
 
-                    highlightTransform.localPosition = new Vector3(t.localPosition.x + (height - right2) * 0.5f, highlightTransform.localPosition.y,
+                    highlightTransform.localPosition = new Vector3(t.localPosition.x + (leftWidth - rightWidth) * 0.5f, highlightTransform.localPosition.y,
                         t.localPosition.z - 1f);
 
                     if (selectionEnd > selectionStart)
@@ -701,7 +699,7 @@ public class UIInput : UIStateButton
             case UIWidget.Pivot.Left:
             case UIWidget.Pivot.BottomLeft:
                 {
-                    highlightTransform.localPosition = new Vector3(t.localPosition.x + height, highlightTransform.localPosition.y,
+                    highlightTransform.localPosition = new Vector3(t.localPosition.x + leftWidth, highlightTransform.localPosition.y,
                         t.localPosition.z - 1f);
 
                     if (selectionEnd > selectionStart)
@@ -720,7 +718,7 @@ public class UIInput : UIStateButton
             case UIWidget.Pivot.Right:
             case UIWidget.Pivot.BottomRight:
                 {
-                    highlightTransform.localPosition = new Vector3(t.localPosition.x - right2, highlightTransform.localPosition.y,
+                    highlightTransform.localPosition = new Vector3(t.localPosition.x - rightWidth, highlightTransform.localPosition.y,
                         t.localPosition.z - 1f);
 
                     if (selectionEnd > selectionStart)
@@ -736,7 +734,7 @@ public class UIInput : UIStateButton
                 }
                 break;
         }
-        if (height + right2 + sizeHighlight.x < ClipWidth)
+        if (leftWidth + rightWidth + sizeHighlight.x < ClipWidth)
         {
             root.localPosition = Vector3.zero;
             
