@@ -247,8 +247,8 @@ public abstract class UIItemsRootBase : UIControlBase
 
             if (max > 0f)
             {
-                float aa = size / max;
-                scrollbar.barSize = (aa > 0.999f ? 0.999f : aa);
+                float ratio = size / max;
+                scrollbar.barSize = (ratio > 0.999f ? 0.999f : ratio);
             }
             _ignoreScrollCallbacks = false;
         }
