@@ -457,22 +457,20 @@ public abstract class UIItemsRootControl : UIItemsRootBase
             return;
         }
         _UpdateScrollbar(floatIndex, scrollbarSize, scrollbarMax);
-        float _dp = (toleranceFloatCount / 2 + floatIndex) / columsCount;
+        float centerLine = (toleranceFloatCount / 2 + floatIndex) / columsCount;
         Vector3 localPosition = itemsRoot.localPosition;
         switch (direction)
         {
             case Direction.Horizontal :
-                itemsRoot.localPosition = new Vector3(_ItemGapsize * (-_dp + 0.5f) - _ZoomScale * _BoundaryCenterX, localPosition.y, localPosition.z);
+                itemsRoot.localPosition = new Vector3(_ItemGapsize * (-centerLine + 0.5f) - _ZoomScale * _BoundaryCenterX, localPosition.y, localPosition.z);
                 break;
             case Direction.Vertical:
-                itemsRoot.localPosition = new Vector3(localPosition.x, _ItemGapsize * (_dp - 0.5f) + _ZoomScale * _BoundaryCenterY, localPosition.z);
+                itemsRoot.localPosition = new Vector3(localPosition.x, _ItemGapsize * (centerLine - 0.5f) + _ZoomScale * _BoundaryCenterY, localPosition.z);
                 break;
         }
         int startIndex = _ConvertFloatIndexToIntIndex(floatIndex);
-        int _start = startIndex;
-        int _last = startIndex + toleranceCount;
-        _activeStart = _start;
-        _activeLast = _last;
+        _activeStart = startIndex;
+        _activeLast = startIndex + toleranceCount;
         _refreshActive = true;
         if (onFocusByIndex != null)
         {

@@ -355,13 +355,12 @@ public class UITree : UIItemsRootBase{
 
 		_UpdateScrollbar(floatIndex, itemScrollbarSize, itemScrollbarMax);
 
-		float goalDegree = toleranceFloatCount / 2f + floatIndex;
+		float centerIndex = toleranceFloatCount / 2f + floatIndex;
 		Vector3 pos = itemsRoot.localPosition;
-		itemsRoot.localPosition = new Vector3(pos.x, _ItemGapsize * (goalDegree - 0.5f), pos.z);
+		itemsRoot.localPosition = new Vector3(pos.x, _ItemGapsize * (centerIndex - 0.5f), pos.z);
 
-		int mnIntIndex = _ConvertFloatIndexToIntIndex(floatIndex);
-		int minimumIndex = mnIntIndex;
-		int maximumIndex = mnIntIndex + toleranceCount;
+		int minimumIndex = _ConvertFloatIndexToIntIndex(floatIndex);
+		int maximumIndex = minimumIndex + toleranceCount;
 
 		foreach (UITreeItem item in items)
 		{
