@@ -171,14 +171,14 @@ public class UITree : UIItemsRootBase{
 		{
 			if (_isDragging)
 			{
-				float deltaTime = 0;
-				deltaTime += UICamera.lastTouchPosition.y - _downScreenPostion.y;
-				deltaTime /= _ItemGapsize * ScreenResolution.HeightScale;
+				float gap = 0;
+				gap += UICamera.lastTouchPosition.y - _downScreenPostion.y;
+				gap /= _ItemGapsize * ScreenResolution.HeightScale;
 				_downScreenPostion = UICamera.lastTouchPosition;
-				if (deltaTime != 0)
+				if (gap != 0)
 				{
-					_FocusByDeltaFloatIndex(deltaTime);
-					_accumulationDragDelta += deltaTime;
+					_FocusByDeltaFloatIndex(gap);
+					_accumulationDragDelta += gap;
 				}
 			}
 			else
