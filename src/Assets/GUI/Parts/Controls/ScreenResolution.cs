@@ -57,7 +57,7 @@ public class ScreenResolution : SingletonBase<ScreenResolution>
 	{
 		get
 		{
-			return new Vector2((float)Screen.width, (float)Screen.height);
+			return new Vector2(Screen.width, Screen.height);
 		}
 	}
 
@@ -126,8 +126,8 @@ public class ScreenResolution : SingletonBase<ScreenResolution>
                }
                else
                {
-                   _resolutionSize.x = (float)startResolutionSize.x;
-                   _resolutionSize.y = (float)startResolutionSize.y;
+                   _resolutionSize.x = startResolutionSize.x;
+                   _resolutionSize.y = startResolutionSize.y;
 				   rootUI.manualHeight = (int)startResolutionSize.y;
 			   }
            }
