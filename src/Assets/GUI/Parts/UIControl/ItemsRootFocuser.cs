@@ -32,8 +32,8 @@ public class ItemsRootFocuser : MonoBehaviour
 			_CalculateParameters();
 		}
 
-		UIControlBase itemsRootControl = focuserStop == false ? keyFocused.Current : null;
-		if (SingletonBase<GUIMainBase>.Instance.IgnoredKey || itemsRootControl == null || itemsRootControl.enabled == false || itemsRootControl.IsOpened == false || Window.IsOverTheDim(itemsRootControl) == false)
+		UIControlBase focusedControl = focuserStop == false ? keyFocused.Current : null;
+		if (SingletonBase<GUIMainBase>.Instance.IgnoredKey || focusedControl == null || focusedControl.enabled == false || focusedControl.IsOpened == false || Window.IsOverTheDim(focusedControl) == false)
 		{
 			if (effectWindow.IsOpened)
 			{
@@ -47,22 +47,22 @@ public class ItemsRootFocuser : MonoBehaviour
 			effectWindow.Open();
 		}
 
-		if (itemsRootControl is UIButtonBase)
+		if (focusedControl is UIButtonBase)
 		{
-			UIButtonBase uiButton = (UIButtonBase)itemsRootControl;
+			UIButtonBase uiButton = (UIButtonBase)focusedControl;
 			float y = uiButton.BoxCollider.center.y * 2f * _lastReverseVirtualScreenHeight;
 			float x = uiButton.BoxCollider.center.x * 2f * _lastReverseVirtualScreenHeight;
 			effectWindow.background.CachedTransform.position = new Vector3(uiButton.CachedTransform.position.x + x, uiButton.CachedTransform.position.y + y, effectWindow.background.CachedTransform.position.z);
 			effectWindow.background.CachedTransform.localScale = new Vector3(uiButton.BoxCollider.size.x + 2, uiButton.BoxCollider.size.y + 2, 1);
 		}
-		else if (itemsRootControl is UIItemsRootControl)
+		else if (focusedControl is UIItemsRootControl)
 		{
-			UIItemsRootControl itemsRoot = itemsRootControl as UIItemsRootControl;
+			UIItemsRootControl itemsRoot = focusedControl as UIItemsRootControl;
 			effectWindow.background.CachedTransform.position = new Vector3(itemsRoot.background.CachedTransform.position.x, itemsRoot.background.CachedTransform.position.y, effectWindow.background.CachedTransform.position.z);
 			effectWindow.background.CachedTransform.localScale = new Vector3(itemsRoot.background.CachedTransform.localScale.x + 1, itemsRoot.background.CachedTransform.localScale.y + 1, 1);
 		}
 
-		focused = itemsRootControl;
+		focused = focusedControl;
 	}
 
 	private int _lastRealScreenHeight;
