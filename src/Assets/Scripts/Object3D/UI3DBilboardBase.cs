@@ -72,7 +72,7 @@ public abstract class UI3DBilboardBase : UIControlBase
 
     var uiPoint = cameraUI.ScreenToWorldPoint(screenPoint);
     var depthPoint = Parent.InverseTransformPoint(uiPoint);
-    CachedTransform.localPosition = new Vector3(depthPoint.x, depthPoint.y, (float)depth);
+    CachedTransform.localPosition = new Vector3(depthPoint.x, depthPoint.y, depth);
 
     if (collider) {
       collider.enabled = isVisible;
