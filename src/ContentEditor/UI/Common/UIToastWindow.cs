@@ -91,8 +91,8 @@ public class UIToastWindow : Window
 
         Transform backTransform = background.CachedTransform;
         Transform labelTransform = label.CachedTransform;
-        Vector3 labelLossyScale = labelTransform.localScale;
-        Vector3 newScale = new Vector3(label.relativeSize.x * labelLossyScale.x, label.relativeSize.y * labelLossyScale.y, 1f);
+        Vector3 labelScale = labelTransform.localScale;
+        Vector3 newScale = new Vector3(label.relativeSize.x * labelScale.x, label.relativeSize.y * labelScale.y, 1f);
 
         // width 조절
         if (newScale.x < minSize.x)
@@ -104,7 +104,7 @@ public class UIToastWindow : Window
         {
             newScale.x = maxSize.x;
             label.lineWidth = (int)maxSize.x;
-            newScale = new Vector3(label.relativeSize.x * labelLossyScale.x, label.relativeSize.y * labelLossyScale.y, 1f);
+            newScale = new Vector3(label.relativeSize.x * labelScale.x, label.relativeSize.y * labelScale.y, 1f);
         }
         else
         {
@@ -121,7 +121,7 @@ public class UIToastWindow : Window
         {
             newScale.y = maxSize.y;
             label.lineHeight = (int)maxSize.y;
-            newScale = new Vector3(label.relativeSize.x * labelLossyScale.x, label.relativeSize.y * labelLossyScale.y, 1f);
+            newScale = new Vector3(label.relativeSize.x * labelScale.x, label.relativeSize.y * labelScale.y, 1f);
         }
         else
         {
