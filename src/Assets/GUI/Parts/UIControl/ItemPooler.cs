@@ -123,10 +123,10 @@ public abstract class ItemPooler<T> : MonoBehaviour where T : CachedComponentBas
 	{
 	}
 
-	public static T1 Create<T1>(Transform poolRoot, T backgroundPrefab, int maxPoolCount) where T1 : ItemPooler<T>
+	public static T1 Create<T1>(Transform poolRoot, T prefab, int maxPoolCount) where T1 : ItemPooler<T>
 	{
 		T1 pooler = SingletonBase<GUIMainBase>.Instance.poolRoot.gameObject.AddComponent<T1>();
-		pooler.prefab = backgroundPrefab;
+		pooler.prefab = prefab;
 		pooler.poolRoot = poolRoot;
 		pooler.maxPoolCount = maxPoolCount;
 		return pooler;
