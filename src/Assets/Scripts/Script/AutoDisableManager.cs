@@ -56,14 +56,14 @@ public class AutoDisableManager : CachedComponentBase
 
   bool _IsContains(Vector3 position)
   {
-    var isX = position.x < topLeft.position.x || position.x > bottomRight.position.x;
+    var isOutsideX = position.x < topLeft.position.x || position.x > bottomRight.position.x;
 
-    if (isX) {
+    if (isOutsideX) {
       return false;
     }
 
-    var isY = position.y > topLeft.position.y || position.y < bottomRight.position.y;
-    if (isY) {
+    var isOutsideY = position.y > topLeft.position.y || position.y < bottomRight.position.y;
+    if (isOutsideY) {
       return false;
     }
     return true;
