@@ -1,6 +1,6 @@
 using Xunit;
 
-// Issue 7, jobs 2-4: Enter and Escape, the key focus and the lists' keys, the shortcut units.
+// Enter and Escape, the key focus and the lists' keys, the shortcut units.
 public class KeyboardTests
 {
 	const string Dialog = "ManagerMain/managingWindow/dialogFrameWindow]";

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Issue 7, job 5: GUIMainBase.Log, a toast in ManagerMain's scene (it has no logger): 2 seconds for a notice or error, 4 for a long one.
+// GUIMainBase.Log, a toast in ManagerMain's scene (it has no logger): 2 seconds for a notice or error, 4 for a long one.
 public class MessageTests
 {
 	[Fact]

@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: the start and the jobs that run from it.
+// The start and the jobs that run from it.
 public class StartTests
 {
 	const string Home = "ManagerMain/homeWindow/";

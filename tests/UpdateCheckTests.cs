@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// Issue 7, job 1: the update check at start, asking the updater stand-in beside the application (latest-version.txt beside it).
+// The update check at start, asking the updater stand-in beside the application (latest-version.txt beside it).
 public class UpdateCheckTests
 {
 	static readonly string Latest = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "latest-version.txt");
