@@ -97,14 +97,14 @@ public class UIContextMenuWindow : Window
 		UIItemBase item = menuList.listItemPrefab.GetComponent<UIItemBase>();
 		item.BoxCollider.size = itemBackScale;
 		item.background.CachedTransform.localScale = itemBackScale;
-		CachedComponentBase text = item.GetRowWidget(0);
-		text.CachedTransform.localPosition
-						= new Vector3(itemBackScale.x*-0.5f + textPositionOffset, text.CachedTransform.localPosition.y, text.CachedTransform.localPosition.z);
-        text.CachedTransform.localScale = new Vector3(textSize, textSize, 1f);
-        CachedComponentBase text2 = item.GetRowWidget(1);
-        text2.CachedTransform.localPosition
-						= new Vector3(itemBackScale.x*0.5f - textPositionOffset, text2.CachedTransform.localPosition.y, text2.CachedTransform.localPosition.z);
-        text2.CachedTransform.localScale = new Vector3(textSize2, textSize2, 1f);
+		CachedComponentBase nameText = item.GetRowWidget(0);
+		nameText.CachedTransform.localPosition
+						= new Vector3(itemBackScale.x*-0.5f + textPositionOffset, nameText.CachedTransform.localPosition.y, nameText.CachedTransform.localPosition.z);
+        nameText.CachedTransform.localScale = new Vector3(textSize, textSize, 1f);
+        CachedComponentBase shortcutText = item.GetRowWidget(1);
+        shortcutText.CachedTransform.localPosition
+						= new Vector3(itemBackScale.x*0.5f - textPositionOffset, shortcutText.CachedTransform.localPosition.y, shortcutText.CachedTransform.localPosition.z);
+        shortcutText.CachedTransform.localScale = new Vector3(textSize2, textSize2, 1f);
 
         for (int i = 0; i < lineRoot.childCount; ++i)
         {

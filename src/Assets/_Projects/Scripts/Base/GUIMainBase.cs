@@ -812,7 +812,7 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
         _winformThread.taskList[key].OpenDialog();
         StartCoroutine(_CheckAndAsyncAction(okAction, cancelAction));
     }
-    private IEnumerator _CheckAndAsyncAction(Action asyncAction, Action asyncAction2)
+    private IEnumerator _CheckAndAsyncAction(Action okAction, Action cancelAction)
     {
         while (!_doStartAsyncMethod && !_doCancelAsyncMethod && !_doFailAsyncMethod)
         {
@@ -822,16 +822,16 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
         if (_doStartAsyncMethod)
         {
             _doStartAsyncMethod = false;
-            if (asyncAction != null)
-                asyncAction();
+            if (okAction != null)
+                okAction();
         }
 
         if (_doCancelAsyncMethod)
         {
             _doCancelAsyncMethod = false;
 
-            if (asyncAction2 != null)
-                asyncAction2();
+            if (cancelAction != null)
+                cancelAction();
         }
 
         if (_doFailAsyncMethod)
