@@ -101,16 +101,16 @@ public class OperationAngleWindow : OperationWindow
 		// position button
 		this.degreeZeroButton.onClick = () =>
 		{
-			long value = (long)(MaxOrigin - MinOrigin + 1);
-			long position = (long)Mathf.RoundToInt((float)(value * 0.5));
+			long value = MaxOrigin - MinOrigin + 1;
+			long position = Mathf.RoundToInt((float)(value * 0.5));
 			this.SetValue (position);
 			
 			Debug.LogWarning("Set 0 : " + position);
 		};
 		this.degreePlus90Button.onClick = () =>
 		{
-			long value = (long)(MaxOrigin - MinOrigin + 1);
-			long position = (long)Mathf.RoundToInt((float)(value * 0.5 + (value / (valueSlider.MaxRange / 90f)) ));
+			long value = MaxOrigin - MinOrigin + 1;
+			long position = Mathf.RoundToInt((float)(value * 0.5 + (value / (valueSlider.MaxRange / 90f)) ));
 			
 			this.SetValue (position);
 						
@@ -118,8 +118,8 @@ public class OperationAngleWindow : OperationWindow
 		};
 		this.degreeMinus90Button.onClick = () =>
 		{
-			long value = (long)(MaxOrigin - MinOrigin + 1);
-			long position = (long)Mathf.RoundToInt((float)(value * 0.5 - (value / (valueSlider.MaxRange / 90f)) ));
+			long value = MaxOrigin - MinOrigin + 1;
+			long position = Mathf.RoundToInt((float)(value * 0.5 - (value / (valueSlider.MaxRange / 90f)) ));
 			this.SetValue (position);
 			
 			Debug.LogWarning("Set -90 : " + valueSlider.MaxRange + ":" + position);
