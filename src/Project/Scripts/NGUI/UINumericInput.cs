@@ -17,7 +17,7 @@ public class UINumericInput : UIInput
 			{
 				char ch = input[i];
 
-				if (ch == 8)
+				if (ch == Keyword.Char.Back)
 				{
 					continue;
 				}
@@ -36,7 +36,7 @@ public class UINumericInput : UIInput
 
 					SendMessage("OnInputChanged", this, SendMessageOptions.DontRequireReceiver);
 				}
-				else if (ch >= 32)
+				else if (ch >= Keyword.Char.Space)
 				{
 					if (validator != null) ch = validator(_text, ch);
 					if (ch == 0) continue;
