@@ -134,18 +134,18 @@ public abstract class Commander : CachedComponentBase
     }
 
     float _lateClickTime;
-    protected void OnScroll(float mount)
+    protected void OnScroll(float delta)
     {
         if (enabled)
         {
-            if (mount > 0f && _trigger == Trigger.OnScrollUp)
+            if (delta > 0f && _trigger == Trigger.OnScrollUp)
             {
-                for (int i = 0, imax = (int)(mount/0.1f); i < imax; i++)
+                for (int i = 0, imax = (int)(delta/0.1f); i < imax; i++)
                     _Command();
             }
-            else if (mount < 0f && _trigger == Trigger.OnScrollDown)
+            else if (delta < 0f && _trigger == Trigger.OnScrollDown)
             {
-                for (int i = 0, imax = (int)(mount/-0.1f); i < imax; i++)
+                for (int i = 0, imax = (int)(delta/-0.1f); i < imax; i++)
                     _Command();
             }
         }
