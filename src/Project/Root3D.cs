@@ -119,7 +119,7 @@ public class Root3D : SingletonBase<Root3D>
 			object3DObserver = GetComponent<Object3DObserver>();
 			if (object3DObserver == null)
 			{
-				Debug.LogError("Object3DObserver°ˇ ÇŘ´ç żŔşęÁ§Ć®¸¦ ĂŁÁö ¸řÇß˝Ŕ´Ď´Ů. " + name);
+				Debug.LogError("Object3DObserver가 해당 오브젝트를 찾지 못했습니다. " + name);
 			}
 		}
 
