@@ -24,16 +24,16 @@ public class AllProductWindow : ProductWindow
 		this.productList.onDoublePick += ((item) => {
 			if (!this.productList.IsPicked)
 				return;
-			ProductData v = this.productList.PickedFirst.GetData<ProductData>(1);
-			(this.parentWindow as HomeWindow).OpenProduct (v);
+			ProductData product = this.productList.PickedFirst.GetData<ProductData>(1);
+			(this.parentWindow as HomeWindow).OpenProduct (product);
 		});
 		
 		this.onOK += () =>
 		{
 			if (!this.productList.IsPicked)
 				return;
-			ProductData v = this.productList.PickedFirst.GetData<ProductData>(1);
-			(this.parentWindow as HomeWindow).OpenProduct (v);
+			ProductData product = this.productList.PickedFirst.GetData<ProductData>(1);
+			(this.parentWindow as HomeWindow).OpenProduct (product);
 		};
 	}
 	
@@ -78,16 +78,16 @@ public class DynamixelPlatformWindow : ProductWindow
 		this.productList.onDoublePick += ((item) => {
 			if (!this.productList.IsPicked)
 				return;
-			KitData v = this.productList.PickedFirst.GetData<KitData>(2);
-			(this.parentWindow as HomeWindow).OpenProduct (v);
+			KitData kit = this.productList.PickedFirst.GetData<KitData>(2);
+			(this.parentWindow as HomeWindow).OpenProduct (kit);
 		});
 		
 		this.onOK += () =>
 		{
 			if (!this.productList.IsPicked)
 				return;
-			KitData v = this.productList.PickedFirst.GetData<KitData>(2);
-			(this.parentWindow as HomeWindow).OpenProduct (v);
+			KitData kit = this.productList.PickedFirst.GetData<KitData>(2);
+			(this.parentWindow as HomeWindow).OpenProduct (kit);
 		};
 	}
 	
@@ -133,16 +133,16 @@ public class EducationKitWindow : ProductWindow
 		this.productList.onDoublePick += ((item) => {
 			if (!this.productList.IsPicked)
 				return;
-			KitData v = this.productList.PickedFirst.GetData<KitData>(2);
-			(this.parentWindow as HomeWindow).OpenProduct (v);
+			KitData kit = this.productList.PickedFirst.GetData<KitData>(2);
+			(this.parentWindow as HomeWindow).OpenProduct (kit);
 		});
 		
 		this.onOK += () =>
 		{
 			if (!this.productList.IsPicked)
 				return;
-			KitData v = this.productList.PickedFirst.GetData<KitData>(2);
-			(this.parentWindow as HomeWindow).OpenProduct (v);
+			KitData kit = this.productList.PickedFirst.GetData<KitData>(2);
+			(this.parentWindow as HomeWindow).OpenProduct (kit);
 		};
 	}
 	
