@@ -173,8 +173,7 @@ public class OperationFlagWindow : OperationWindow
 			return;
 		for (int i = 0; i < this.toggleButtonList.Count; i++)
 		{
-			int j = i;
-			this.toggleButtonList [j].onCheck = (isChecked) =>
+			this.toggleButtonList [i].onCheck = (isChecked) =>
 			{
 				long value = 0;
 				value += this.toggleButtonList [0].IsChecked ? 0x01 : 0x00;
