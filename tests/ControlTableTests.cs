@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the control table jobs from the start, and the rules they rest on, against the device stand-in started
+// The control table jobs from the start, and the rules they rest on, against the device stand-in started
 // in-process on its own links (/dev/ttyUSB95-97). Each test opens the table once (a search at 57600, or 1 Mbps too).
 public class ControlTableTests
 {
@@ -166,7 +166,7 @@ public class ControlTableTests
 		}
 	}
 
-	// Issue 7: Enter and Escape in a value field submit or cancel the typing; they do not press the table's buttons.
+	// Enter and Escape in a value field submit or cancel the typing; they do not press the table's buttons.
 	[Fact]
 	public void EnterAndEscapeInAValueFieldSubmitOrCancelTheValueNotTheWindow()
 	{

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: firmware update and recovery from the start, against the device stand-in's bootloader in-process on its own
+// Firmware update and recovery from the start, against the device stand-in's bootloader in-process on its own
 // links (/dev/ttyUSB98-99), and the rules they rest on.
 public class FirmwareTests
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: the serial line jobs (port, auto-search, connect, disconnect, baud rates, search) from the start, and the
+// The serial line jobs (port, auto-search, connect, disconnect, baud rates, search) from the start, and the
 // packet rules they rest on, against the device stand-in started in-process on its own links (/dev/ttyUSB91-93).
 public class SerialTests
 {
