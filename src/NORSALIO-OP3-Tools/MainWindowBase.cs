@@ -12,9 +12,9 @@ public abstract class MainWindowBase : Window, ITutorialOperator
 	{
 		get
 		{
-			if ((UnityEngine.Object)this._guiMain == (UnityEngine.Object)null)
-				this._guiMain = SingletonBase<GUIMainBase>.Instance as ManagerMain;
-			return this._guiMain;
+			if (_guiMain == null)
+				_guiMain = SingletonBase<GUIMainBase>.Instance as ManagerMain;
+			return _guiMain;
 		}
 	}
 
