@@ -94,7 +94,7 @@ public static class Context
                 currentConnected[baudrateType][number].Add(new FindedModel(baudrateType, number, id, version, protocol));
                 DeviceDescriptionData.ReleaseNotes.Release newest = description.releaseNotes.GetLatest();
                 str += string.Format("\n        ▷ {0}[{1:000}],   {2} : {3},   {4} : {5}   ({6} v{7:f1})",
-                    SingletonBase<Localization>.Instance.Get("ID"), id, SingletonBase<Localization>.Instance.Get("Current Version"), version, SingletonBase<Localization>.Instance.Get("Latest Version"), newest != null ? newest.version : -1, SingletonBase<Localization>.Instance.Get("Protocol"), (float)(byte)protocol);
+                    SingletonBase<Localization>.Instance.Get("ID"), id, SingletonBase<Localization>.Instance.Get("Current Version"), version, SingletonBase<Localization>.Instance.Get("Latest Version"), newest != null ? newest.version : -1, SingletonBase<Localization>.Instance.Get("Protocol"), (float)protocol);
             }
 
             return str;
@@ -102,20 +102,12 @@ public static class Context
 
         public static string TryAddDictonary(BaudrateV2Type baudrateType, PingInfo ping)
         {
-            int id = ping.id;
-            int number = ping.modelNumber;
-            int version = ping.firmwareVersion;
-            ProtocolType protocol = ping.protocol;
-            return _TryAddDictonary(baudrateType, id, number, version, protocol);
+            return _TryAddDictonary(baudrateType, ping.id, ping.modelNumber, ping.firmwareVersion, ping.protocol);
         }
 
         public static string TryAddDictonary(BaudrateV2Type baudrateType, FindedModel model)
         {
-            int id = model.id;
-            int number = model.modelNumber;
-            int version = model.firmwareVersion;
-            ProtocolType protocol = model.protocol;
-            return _TryAddDictonary(baudrateType, id, number, version, protocol);
+            return _TryAddDictonary(baudrateType, model.id, model.modelNumber, model.firmwareVersion, model.protocol);
         }
 
         public static void ChangeBaudrate(FindedModel target, BaudrateV2Type baudrateType)
