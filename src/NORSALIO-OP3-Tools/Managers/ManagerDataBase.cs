@@ -311,14 +311,14 @@ public class ManagerDataBase : DataBase<ManagerDataBase>
 
 		var address = int.Parse(childNode.Attributes[xmlAddress].Value);
 		var name = childNode.Attributes[xmlName].Value;
-		var type = (RwType)(int)Enum.Parse(typeof(RwType), childNode.Attributes[xmlRW].Value);
-		var mtype = (MemoryType)(int)Enum.Parse(typeof(MemoryType), childNode.Attributes[xmlMemory].Value);
+		var type = (RwType)Enum.Parse(typeof(RwType), childNode.Attributes[xmlRW].Value);
+		var mtype = (MemoryType)Enum.Parse(typeof(MemoryType), childNode.Attributes[xmlMemory].Value);
 		var min = childNode.Attributes[xmlMin].Value;
 		var max = childNode.Attributes[xmlMax].Value;
 		var init = int.Parse(childNode.Attributes[xmlInit].Value);
 		var length = int.Parse(childNode.Attributes[xmlLength].Value);
-		var multi = (BroadCastType)(int)Enum.Parse(typeof(BroadCastType), childNode.Attributes[xmlMulti].Value);
-		var ui = (UiType)(int)Enum.Parse(typeof(UiType), childNode.Attributes[xmlUI].Value);
+		var multi = (BroadCastType)Enum.Parse(typeof(BroadCastType), childNode.Attributes[xmlMulti].Value);
+		var ui = (UiType)Enum.Parse(typeof(UiType), childNode.Attributes[xmlUI].Value);
 
 		string label = null;
 		if (ui == UiType.StateOperation ||
