@@ -65,7 +65,7 @@ public class BluetoothForIOS : BluetoothBase
 
         if (device != null)
         {
-            BluetoothLEHardwareInterface.ScanForPeripheralsWithServices(new string[] { "6E400001-B5A3-F393-E0A9-E50E24DCCA9E" }, (uuid, name, address) =>
+            BluetoothLEHardwareInterface.ScanForPeripheralsWithServices(new string[] { BleUUID.service }, (uuid, name, address) =>
              {
                  action(new BleInfo(uuid, name, address).ToString());
              }); ;
@@ -110,8 +110,8 @@ public class BluetoothForIOS : BluetoothBase
 
                     BluetoothLEHardwareInterface.SubscribeCharacteristic(
                         deviceUUID,
-                        "6E400001-B5A3-F393-E0A9-E50E24DCCA9E",
-                        "6E400003-B5A3-F393-E0A9-E50E24DCCA9E",
+                        BleUUID.service,
+                        BleUUID.rxCharacteristic,
                         OnNotifyState,
                         OnReceiveData
                     );
@@ -173,7 +173,7 @@ public class BluetoothForIOS : BluetoothBase
 
         yield return new WaitForSeconds(1.0f);
 
-        BluetoothLEHardwareInterface.UnSubscribeCharacteristic(deviceUUID, "6E400001-B5A3-F393-E0A9-E50E24DCCA9E", "6E400003-B5A3-F393-E0A9-E50E24DCCA9E", OnNotifyState);
+        BluetoothLEHardwareInterface.UnSubscribeCharacteristic(deviceUUID, BleUUID.service, BleUUID.rxCharacteristic, OnNotifyState);
 
         BluetoothLEHardwareInterface.DisconnectPeripheral(deviceUUID, action);
 
@@ -220,16 +220,16 @@ public class BluetoothForIOS : BluetoothBase
 
             BluetoothLEHardwareInterface.WriteCharacteristic(
                 deviceUUID,
-                "6E400001-B5A3-F393-E0A9-E50E24DCCA9E",
-                "6E400002-B5A3-F393-E0A9-E50E24DCCA9E",
+                BleUUID.service,
+                BleUUID.txCharacteristic,
                 newBuffer, newBuffer.Length, false, null);
         }
         else
         {
             BluetoothLEHardwareInterface.WriteCharacteristic(
             deviceUUID,
-            "6E400001-B5A3-F393-E0A9-E50E24DCCA9E",
-            "6E400002-B5A3-F393-E0A9-E50E24DCCA9E",
+            BleUUID.service,
+            BleUUID.txCharacteristic,
             buffer, buffer.Length, false, null);
         }
     }
@@ -245,8 +245,8 @@ public class BluetoothForIOS : BluetoothBase
 
         BluetoothLEHardwareInterface.WriteCharacteristic(
             deviceUUID,
-            "6E400001-B5A3-F393-E0A9-E50E24DCCA9E",
-            "6E400002-B5A3-F393-E0A9-E50E24DCCA9E",
+            BleUUID.service,
+            BleUUID.txCharacteristic,
             buffer, buffer.Length, false, null);
     }
 
@@ -263,8 +263,8 @@ public class BluetoothForIOS : BluetoothBase
 
         BluetoothLEHardwareInterface.WriteCharacteristic(
             deviceUUID,
-            "6E400001-B5A3-F393-E0A9-E50E24DCCA9E",
-            "6E400002-B5A3-F393-E0A9-E50E24DCCA9E",
+            BleUUID.service,
+            BleUUID.txCharacteristic,
             buffer, buffer.Length, false, null);
     }
 
