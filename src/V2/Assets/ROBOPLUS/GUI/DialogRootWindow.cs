@@ -1381,8 +1381,8 @@ public class DialogRootWindow : SubWindowBase {
 											Bluetooth.SetReadTimeout(1000);
 											yield return Main.StartCoroutine(Bluetooth.ReadToAsync(rxData, null, true, new string[] { "\n", "\r" }));
 											Bluetooth.SetReadTimeout(0);
-											Context.Recovery.Bootloader = "Dynamixel Boot Loader";
-											Context.Recovery.BootloaderVersion = "Unknown";
+											Context.Recovery.Bootloader = Context.Recovery.DynamixelBootloader;
+											Context.Recovery.BootloaderVersion = Context.Recovery.DynamixelBootloaderVersion;
 											succeed.data = true;
 											GUIMainBase.Log(GUIMainBase.LogType.Notice, "msg_FoundBootloader", true);
 											yield return new WaitForSeconds(0.5f);
