@@ -1131,7 +1131,7 @@ public class DialogRootWindow : SubWindowBase {
 						Bluetooth.WriteSafe(target.GetLoadCommand(), true);
 						System.Threading.Thread.Sleep(10);
 						while (!threadIsDone && progressValue < firmwareBinary.Length) {
-							DialogProgressWindow.progressValue = (float)progressValue / firmwareBinary.Length / (float)total + (float)(done / (float)total);
+							DialogProgressWindow.progressValue = (float)progressValue / firmwareBinary.Length / total + done / (float)total;
 							int count = (firmwareBinary.Length - progressValue) >= maxBufSize ? maxBufSize : firmwareBinary.Length - progressValue;
 							byte[] writeBytes = new byte[count];
 							for (int ix = 0; ix < count; ix++) {
@@ -1225,7 +1225,7 @@ public class DialogRootWindow : SubWindowBase {
 							bool threadIsDone = false;
 							System.Threading.ThreadStart threadStart = () => {
 								while (progressValue < firmwareBinary.Length) {
-									DialogProgressWindow.progressValue = (float)progressValue / firmwareBinary.Length / (float)total + (float)(done / (float)total);
+									DialogProgressWindow.progressValue = (float)progressValue / firmwareBinary.Length / total + done / (float)total;
 									int count = (firmwareBinary.Length - progressValue) >= maxBufSize ? maxBufSize : firmwareBinary.Length - progressValue;
 									byte[] writeBytes = new byte[count];
 									for (int ix = 0; ix < count; ix++) {
@@ -1251,7 +1251,7 @@ public class DialogRootWindow : SubWindowBase {
 							bool threadIsDone = false;
 							System.Threading.ThreadStart threadStart = () => {
 								while (progressValue < firmwareBinary.Length) {
-									DialogProgressWindow.progressValue = (float)progressValue / firmwareBinary.Length / (float)total + (float)(done / (float)total);
+									DialogProgressWindow.progressValue = (float)progressValue / firmwareBinary.Length / total + done / (float)total;
 									int count = (firmwareBinary.Length - progressValue) >= maxBufSize ? maxBufSize : firmwareBinary.Length - progressValue;
 									byte[] writeBytes = new byte[count];
 									
