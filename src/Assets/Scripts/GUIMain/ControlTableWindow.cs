@@ -290,7 +290,7 @@ public class ControlTableWindow : SubWindowBase
 			this.controlTabGroup.Tab((int)Context.Test.ItemUiType);
 			ControlWindow cw = this.controlTabGroup.GetCurrentTab() as ControlWindow;
 			var maxV = this._GetMaxOrReferenceMax(Context.Test.ItemMax);
-			var maxT = this._GetMinOrReferenceMin(Context.Test.ItemMin);
+			var minV = this._GetMinOrReferenceMin(Context.Test.ItemMin);
 			cw.onChangeValue = (value) =>
 			{
 				try
@@ -391,7 +391,7 @@ public class ControlTableWindow : SubWindowBase
 				{
 					if (this.FindControlItem(refAddress).GetData<long>((int)E.Value) == refValue)
 					{
-						cw.SetRange(maxT[0], maxV[0], maxT[1], maxV[1], Context.Test.ItemDirection);
+						cw.SetRange(minV[0], maxV[0], minV[1], maxV[1], Context.Test.ItemDirection);
 					}
 					else
 					{
@@ -405,7 +405,7 @@ public class ControlTableWindow : SubWindowBase
 			}
 			else
 			{
-				cw.SetRange(maxT[0], maxV[0], maxT[1], maxV[1], Context.Test.ItemDirection);
+				cw.SetRange(minV[0], maxV[0], minV[1], maxV[1], Context.Test.ItemDirection);
 			}
 			if (this.SelectedID != writtenID || Context.Test.ItemAddress != writtenAddress)
 			{
