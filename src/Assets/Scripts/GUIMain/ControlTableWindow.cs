@@ -300,7 +300,7 @@ public class ControlTableWindow : SubWindowBase
 						mustUpdateReadValue = true;
 						return;
 					}
-					if ((long)item.GetData<long>((int)E.Value) != value || cw.ForceWritten)
+					if (item.GetData<long>((int)E.Value) != value || cw.ForceWritten)
 					{
 						if (!candidateWriteCommands.ContainsKey(Context.Test.ItemAddress))
 							candidateWriteCommands.Add(Context.Test.ItemAddress, new Command(Context.Test.ItemLength));
@@ -423,7 +423,7 @@ public class ControlTableWindow : SubWindowBase
 			{
 				try
 				{
-					notUpdatedValue = (long)item.GetData<long>((int)E.Value);
+					notUpdatedValue = item.GetData<long>((int)E.Value);
 				}
 				catch (System.InvalidCastException)
 				{
