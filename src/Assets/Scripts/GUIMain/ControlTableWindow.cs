@@ -580,10 +580,10 @@ public class ControlTableWindow : SubWindowBase
 		if (tryController)
 		{
 			//Ping, baudrate 57600
-			var crControllerPingList = new CoroutineCommResult();
+			var crControllerPing = new CoroutineCommResult();
 			Bluetooth.SetBaudrate(Baudrate.IR);
-			yield return this.StartCoroutine(this.Bluetooth.WriteByteAsync(crControllerPingList, 200, 36, byte.MaxValue, false));
-			yield return this.StartCoroutine(this.Bluetooth.WriteByteAsync(crControllerPingList, 200, 36, byte.MaxValue, false));
+			yield return this.StartCoroutine(this.Bluetooth.WriteByteAsync(crControllerPing, 200, 36, byte.MaxValue, false));
+			yield return this.StartCoroutine(this.Bluetooth.WriteByteAsync(crControllerPing, 200, 36, byte.MaxValue, false));
 
 			for (int i = 0; i < ctrlBaudrateMask.Length; i++)
 			{
@@ -591,9 +591,9 @@ public class ControlTableWindow : SubWindowBase
 
 				Bluetooth.SetBaudrate(Baudrate.Get(ctrlBaudrateMask[i]));
 				Bluetooth.DiscardInBuffer(false);
-				crControllerPingList.data = COMM_RESULT.UNKNOWN;
-				yield return this.StartCoroutine(this.Bluetooth.PingDxlAsync(crControllerPingList, 200, controllerPing, false));
-				yield return this.StartCoroutine(this.Bluetooth.PingDxlAsync(crControllerPingList, 200, controllerPing, false));
+				crControllerPing.data = COMM_RESULT.UNKNOWN;
+				yield return this.StartCoroutine(this.Bluetooth.PingDxlAsync(crControllerPing, 200, controllerPing, false));
+				yield return this.StartCoroutine(this.Bluetooth.PingDxlAsync(crControllerPing, 200, controllerPing, false));
 
 				progress += progressStep;
 				GUIMain.progressWindow.contentLabel.text = string.Format("{0:f1}%", progress * 100.0f);
