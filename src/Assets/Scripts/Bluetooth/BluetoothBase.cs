@@ -294,7 +294,7 @@ public abstract class BluetoothBase
 			if (result.data != COMM_RESULT.RX_SUCCESS)
 				PrintData(rxpacket.data);
 		}
-		if (result.data == COMM_RESULT.RX_SUCCESS && id != 254)
+		if (result.data == COMM_RESULT.RX_SUCCESS && id != Dynamixel.ID_BROADCAST)
 		{
 			ping.id = rxpacket.data[4];
 			ping.modelNumber = Dynamixel.makeWord(rxpacket.data[9], rxpacket.data[10]);
@@ -320,7 +320,7 @@ public abstract class BluetoothBase
 		CoroutineByteArray rxpacket = new CoroutineByteArray(3528);
 		CoroutineInt rxValidLength = new CoroutineInt();
 
-		txPacket[4] = 254;
+		txPacket[4] = Dynamixel.ID_BROADCAST;
 		txPacket[5] = 3; // length low
 		txPacket[6] = 0; // length high
 		txPacket[7] = 1; // INST_PING;
@@ -472,7 +472,7 @@ public abstract class BluetoothBase
 		txpacket[11] = Dynamixel.getHighByte(length);
 
 		yield return mono.StartCoroutine(_TxRxPacketAsync(result, txpacket, rxpacket, true));
-		if (result.data == COMM_RESULT.RX_SUCCESS && id != 254)
+		if (result.data == COMM_RESULT.RX_SUCCESS && id != Dynamixel.ID_BROADCAST)
 		{
 			try
 			{
@@ -663,7 +663,7 @@ public abstract class BluetoothBase
 		}
 
 		// check broadcast ID
-		if (txPacket[4] == 254 && txPacket[7] != 146)
+		if (txPacket[4] == Dynamixel.ID_BROADCAST && txPacket[7] != 146)
 		{
 			rxPacket.data = (byte[])Array.CreateInstance(typeof(byte), 11);
 			result.data = COMM_RESULT.RX_SUCCESS;
@@ -673,7 +673,7 @@ public abstract class BluetoothBase
 		// rx packet
 		yield return mono.StartCoroutine(_RxPacketAsync(result, rxPacket, debug));
 		// if different
-		if (result.data == COMM_RESULT.RX_SUCCESS && txPacket[4] != 254 && txPacket[4] != rxPacket.data[4])
+		if (result.data == COMM_RESULT.RX_SUCCESS && txPacket[4] != Dynamixel.ID_BROADCAST && txPacket[4] != rxPacket.data[4])
 		{
 			rxPacket.data = null;
 			yield return mono.StartCoroutine(_RxPacketAsync(result, rxPacket, debug));
@@ -703,7 +703,7 @@ public abstract class BluetoothBase
 			if (result.data != COMM_RESULT.RX_SUCCESS)
 				PrintData(rxpacket.data);
 		}
-		if (result.data == COMM_RESULT.RX_SUCCESS && id != 254)
+		if (result.data == COMM_RESULT.RX_SUCCESS && id != Dynamixel.ID_BROADCAST)
 		{
 			CoroutineByteArray rxData = new CoroutineByteArray(7);
 			yield return mono.StartCoroutine(ReadDxlAsyncOld(result, id, 0, 7, rxData));
@@ -863,7 +863,7 @@ public abstract class BluetoothBase
 		txpacket[txpacket.Length - 1] = ManagerDataBase.CalcChecksum(txpacket);
 
 		yield return mono.StartCoroutine(_TxRxPacketAsyncOld(result, txpacket, rxpacket, true));
-		if (result.data == COMM_RESULT.RX_SUCCESS && id != 254)
+		if (result.data == COMM_RESULT.RX_SUCCESS && id != Dynamixel.ID_BROADCAST)
 		{
 			try
 			{
@@ -1028,7 +1028,7 @@ public abstract class BluetoothBase
 		}
 
 		// check broadcast ID
-		if (txPacket[2] == 254 && txPacket[4] != 146)
+		if (txPacket[2] == Dynamixel.ID_BROADCAST && txPacket[4] != 146)
 		{
 			rxPacket.data = (byte[])Array.CreateInstance(typeof(byte), 6);
 			result.data = COMM_RESULT.RX_SUCCESS;
@@ -1038,7 +1038,7 @@ public abstract class BluetoothBase
 		// rx packet
 		yield return mono.StartCoroutine(_RxPacketAsyncOld(result, rxPacket, debug));
 		// if different
-		if (result.data == COMM_RESULT.RX_SUCCESS && txPacket[2] != 254 && txPacket[2] != rxPacket.data[2])
+		if (result.data == COMM_RESULT.RX_SUCCESS && txPacket[2] != Dynamixel.ID_BROADCAST && txPacket[2] != rxPacket.data[2])
 			yield return mono.StartCoroutine(_RxPacketAsyncOld(result, rxPacket, debug));
 	}
 	public virtual void DiscardInBuffer(bool debug = true)
