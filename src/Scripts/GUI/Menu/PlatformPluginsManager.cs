@@ -76,9 +76,7 @@ public class PlatformPluginsManager : SingletonBase<PlatformPluginsManager>
     {
         base.OnAwake();
 
-        BluetoothBase btm = new BluetoothForWindows(this);
-    
-        bluetooth = btm;
+        bluetooth = new BluetoothForWindows(this);
     }
     protected override void OnDestroy()
     {
