@@ -290,7 +290,7 @@ public class ControlTableWindow : SubWindowBase
 			this.controlTabGroup.Tab((int)Context.Test.ItemUiType);
 			ControlWindow cw = this.controlTabGroup.GetCurrentTab() as ControlWindow;
 			var maxV = this._GetMaxOrReferenceMax(Context.Test.ItemMax);
-			var maxT = this._GetMinOrReferenceMin(Context.Test.ItemMin);
+			var minV = this._GetMinOrReferenceMin(Context.Test.ItemMin);
 			cw.onChangeValue = (value) =>
 			{
 				try
@@ -300,7 +300,7 @@ public class ControlTableWindow : SubWindowBase
 						mustUpdateReadValue = true;
 						return;
 					}
-					if ((long)item.GetData<long>((int)E.Value) != value || cw.ForceWritten)
+					if (item.GetData<long>((int)E.Value) != value || cw.ForceWritten)
 					{
 						if (!candidateWriteCommands.ContainsKey(Context.Test.ItemAddress))
 							candidateWriteCommands.Add(Context.Test.ItemAddress, new Command(Context.Test.ItemLength));
@@ -391,7 +391,7 @@ public class ControlTableWindow : SubWindowBase
 				{
 					if (this.FindControlItem(refAddress).GetData<long>((int)E.Value) == refValue)
 					{
-						cw.SetRange(maxT[0], maxV[0], maxT[1], maxV[1], Context.Test.ItemDirection);
+						cw.SetRange(minV[0], maxV[0], minV[1], maxV[1], Context.Test.ItemDirection);
 					}
 					else
 					{
@@ -405,7 +405,7 @@ public class ControlTableWindow : SubWindowBase
 			}
 			else
 			{
-				cw.SetRange(maxT[0], maxV[0], maxT[1], maxV[1], Context.Test.ItemDirection);
+				cw.SetRange(minV[0], maxV[0], minV[1], maxV[1], Context.Test.ItemDirection);
 			}
 			if (this.SelectedID != writtenID || Context.Test.ItemAddress != writtenAddress)
 			{
@@ -423,7 +423,7 @@ public class ControlTableWindow : SubWindowBase
 			{
 				try
 				{
-					notUpdatedValue = (long)item.GetData<long>((int)E.Value);
+					notUpdatedValue = item.GetData<long>((int)E.Value);
 				}
 				catch (System.InvalidCastException)
 				{
@@ -580,10 +580,10 @@ public class ControlTableWindow : SubWindowBase
 		if (tryController)
 		{
 			//Ping, baudrate 57600
-			var crControllerPingList = new CoroutineCommResult();
+			var crControllerPing = new CoroutineCommResult();
 			Bluetooth.SetBaudrate(Baudrate.IR);
-			yield return this.StartCoroutine(this.Bluetooth.WriteByteAsync(crControllerPingList, 200, 36, byte.MaxValue, false));
-			yield return this.StartCoroutine(this.Bluetooth.WriteByteAsync(crControllerPingList, 200, 36, byte.MaxValue, false));
+			yield return this.StartCoroutine(this.Bluetooth.WriteByteAsync(crControllerPing, 200, 36, byte.MaxValue, false));
+			yield return this.StartCoroutine(this.Bluetooth.WriteByteAsync(crControllerPing, 200, 36, byte.MaxValue, false));
 
 			for (int i = 0; i < ctrlBaudrateMask.Length; i++)
 			{
@@ -591,9 +591,9 @@ public class ControlTableWindow : SubWindowBase
 
 				Bluetooth.SetBaudrate(Baudrate.Get(ctrlBaudrateMask[i]));
 				Bluetooth.DiscardInBuffer(false);
-				crControllerPingList.data = COMM_RESULT.UNKNOWN;
-				yield return this.StartCoroutine(this.Bluetooth.PingDxlAsync(crControllerPingList, 200, controllerPing, false));
-				yield return this.StartCoroutine(this.Bluetooth.PingDxlAsync(crControllerPingList, 200, controllerPing, false));
+				crControllerPing.data = COMM_RESULT.UNKNOWN;
+				yield return this.StartCoroutine(this.Bluetooth.PingDxlAsync(crControllerPing, 200, controllerPing, false));
+				yield return this.StartCoroutine(this.Bluetooth.PingDxlAsync(crControllerPing, 200, controllerPing, false));
 
 				progress += progressStep;
 				GUIMain.progressWindow.contentLabel.text = string.Format("{0:f1}%", progress * 100.0f);
