@@ -1,56 +1,59 @@
 using UnityEngine;
 
-public class RealDeltaTime : SingletonBase<RealDeltaTime>
+public abstract class SingletonBase<T> : CachedComponentBase
+	where T : SingletonBase<T>
 {
-    private float _timeStart;
+	private static T _instance = null;
 
-    private bool _timeStarted;
+	public static T Instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = FindObjectOfType(typeof(T)) as T;
+				if (_instance == null)
+				{
+					Debug.LogError("Problem during the creation of " + typeof(T).ToString());
+				}
+				else
+				{
+					_instance.OnInitialize();
+				}
+			}
+			return _instance;
+		}
+	}
 
-    private float _actual = 0.0f;
-    private float _timeDelta;
+	protected void Awake()
+	{
+		if (_instance == null)
+		{
+			_instance = this as T;
+			_instance.OnInitialize();
+		}
 
-    private float delta;
+		OnAwake();
+	}
 
-    protected override void OnAwake()
-    {
-        base.OnAwake();
-        _timeStarted = false;
-        _timeStart = Time.realtimeSinceStartup;
-    }
+	protected void Start()
+	{
+		OnStart();
+	}
 
-    protected override void OnUpdate()
-    {
-        base.OnUpdate();
-        delta = UpdateRealTimeDelta();
-    }
+	protected void Update()
+	{
+		OnUpdate();
+	}
 
-    public static float GetRealTimeDelta()
-    {
-        return SingletonBase<RealDeltaTime>.Instance.delta;
-    }
+	protected virtual void OnApplicationQuit()
+	{
+		_instance = null;
+	}
 
-    public float UpdateRealTimeDelta()
-    {
-        if (_timeStarted)
-        {
-            var now = Time.realtimeSinceStartup;
-            var timePassed = now - _timeStart;
-            _actual += Mathf.Max(0.0f, timePassed);
-
-            _timeDelta = 0.001f * Mathf.Round(_actual * 1000.0f);
-            _actual -= _timeDelta;
-
-            //pathological limits
-            if (_timeDelta > 1f)
-                _timeDelta = 1f;
-            _timeStart = now;
-        }
-        else
-        {
-            _timeStarted = true;
-            _timeStart = Time.realtimeSinceStartup;
-            _timeDelta = 0f;
-        }
-        return _timeDelta;
-    }
+	protected virtual void OnInitialize() { }
+	protected virtual void OnAwake() { }
+	protected virtual void OnStart() { }
+	protected virtual void OnUpdate() { }
+	protected virtual void OnDestroy() { }
 }

@@ -1,59 +1,56 @@
 using UnityEngine;
 
-public abstract class SingletonBase<T> : CachedComponentBase
-	where T : SingletonBase<T>
+public class RealDeltaTime : SingletonBase<RealDeltaTime>
 {
-	private static T _instance = null;
+    private float _timeStart;
 
-	public static T Instance
-	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = FindObjectOfType(typeof(T)) as T;
-				if (_instance == null)
-				{
-					Debug.LogError("Problem during the creation of " + typeof(T).ToString());
-				}
-				else
-				{
-					_instance.OnInitialize();
-				}
-			}
-			return _instance;
-		}
-	}
+    private bool _timeStarted;
 
-	protected void Awake()
-	{
-		if (_instance == null)
-		{
-			_instance = this as T;
-			_instance.OnInitialize();
-		}
+    private float _actual = 0.0f;
+    private float _timeDelta;
 
-		OnAwake();
-	}
+    private float delta;
 
-	protected void Start()
-	{
-		OnStart();
-	}
+    protected override void OnAwake()
+    {
+        base.OnAwake();
+        _timeStarted = false;
+        _timeStart = Time.realtimeSinceStartup;
+    }
 
-	protected void Update()
-	{
-		OnUpdate();
-	}
+    protected override void OnUpdate()
+    {
+        base.OnUpdate();
+        delta = UpdateRealTimeDelta();
+    }
 
-	protected virtual void OnApplicationQuit()
-	{
-		_instance = null;
-	}
+    public static float GetRealTimeDelta()
+    {
+        return SingletonBase<RealDeltaTime>.Instance.delta;
+    }
 
-	protected virtual void OnInitialize() { }
-	protected virtual void OnAwake() { }
-	protected virtual void OnStart() { }
-	protected virtual void OnUpdate() { }
-	protected virtual void OnDestroy() { }
+    public float UpdateRealTimeDelta()
+    {
+        if (_timeStarted)
+        {
+            var now = Time.realtimeSinceStartup;
+            var timePassed = now - _timeStart;
+            _actual += Mathf.Max(0.0f, timePassed);
+
+            _timeDelta = 0.001f * Mathf.Round(_actual * 1000.0f);
+            _actual -= _timeDelta;
+
+            //pathological limits
+            if (_timeDelta > 1f)
+                _timeDelta = 1f;
+            _timeStart = now;
+        }
+        else
+        {
+            _timeStarted = true;
+            _timeStart = Time.realtimeSinceStartup;
+            _timeDelta = 0f;
+        }
+        return _timeDelta;
+    }
 }
